@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class NetworkLeagueInfo
+{
+    public int league;
+    public int points;   
+}

@@ -1,0 +1,5 @@
+public class NetworkLeaguesInfo
+{
+    public NetworkLeagueInfo[] leagues;
+    public int scoreDelta;
+}

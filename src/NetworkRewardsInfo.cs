@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class NetworkRewardsInfo
+{
+    public int position;
+    public int points;
+}

@@ -1,0 +1,6 @@
+public class RecordUserData
+{
+    public string userName;
+    public string countryCode;
+    public byte[] data;
+}
