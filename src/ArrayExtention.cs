@@ -12,4 +12,9 @@ public static class ArrayExtention
 	{
 		return list[Random.Range(0, list.Count)];
 	}
+
+	public static T FirstObject<T>(this List<T> list) where T : class
+	{
+		return list != null && list.Count > 0 ? list[0] : null;
+	}
 }

@@ -59,7 +59,7 @@ public class GUICharacterUpgradeFX : MonoBehaviour
 	{
 		if (activeEffect != null && base.transform != null)
 		{
-			ParticleSystem[] particleSystems = activeEffect.ParticleSystems;
+			var particleSystems = activeEffect.ParticleSystems;
 			foreach (ParticleSystem particleSystem in particleSystems)
 			{
 				ParticleSystem.MainModule main = particleSystem.main;

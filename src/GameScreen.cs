@@ -1252,7 +1252,7 @@ public class GameScreen: GUIScreen
 		}
 		else
 		{
-			SingletonMonoBehaviour<LevelManager>.Instance.ExplodeCharacter();
+			SingletonMonoBehaviour<LevelManager>.Instance.ExplodeCharacter(0,null);
 		}
 	}
 	

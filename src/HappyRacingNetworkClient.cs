@@ -240,7 +240,7 @@ public class HappyRacingNetworkClient : ClientConnection
             {
                 player.SetUsePhysics(true);
                 player.SetBodyType(RigidbodyType2D.Dynamic);
-                player.CurrentCharacter.MainRagdoll.Explode();
+                player.CurrentCharacter.MainRagdoll.Explode(0,null);
             }
         }
     }

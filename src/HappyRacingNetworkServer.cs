@@ -152,7 +152,7 @@ public class HappyRacingNetworkServer : ServerConnection
             {
                 player.SetUsePhysics(true);
                 player.SetBodyType(RigidbodyType2D.Dynamic);
-                player.CurrentCharacter.MainRagdoll.Explode();
+                player.CurrentCharacter.MainRagdoll.Explode(0,null);
             }
         }
     }

@@ -202,7 +202,7 @@ public class LeaderboardScreenNew : GUIScreen
 				num = i;
 				i++;
 			}
-			int j = num + 1;
+			int j = i;
 			while (j < this.ratingInfoCells.Count)
 			{
 				this.ratingInfoCells[j].gameObject.SetActive(false);

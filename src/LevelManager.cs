@@ -571,7 +571,7 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
             currentLevel.FixedUpdateLevel(deltaTime);
     }
 
-    public void ClearLevel(Action callback, bool withFreeMemory)
+    public void ClearLevel(Action callback, bool withFreeMemory = true)
     {
         if (OnClearLevel != null)
         {

@@ -834,7 +834,7 @@ public class Ragdoll : CharacterObject
             if (IsDead == false && part.PartType == CharacterPartType.Body)
             {
                 if (damage.Type == Damage.DamageType.Cut ||
-                    damage.Type == Damage.DamageType.Bullet ||
+                    damage.Type == Damage.DamageType.Cut ||
                     damage.Type == Damage.DamageType.Fire ||
                     damage.Type == Damage.DamageType.Explode)
                 {

@@ -300,7 +300,7 @@ public class ResultScreenMultiplayer : GUIScreen
 		MultiplayerUserInformation info = room.PlayersInformations.Find((MultiplayerUserInformation user) => user.isFinished == false);
 		if (info != null)
 		{
-			GUIMultiplayerResultCell recultCell = multiplayerResultCells[room.MaxPlayersCount - 1];
+			GUIMultiplayerResultCell recultCell = multiplayerResultCells[info.place];
 			recultCell.Show();
 			SetResult(recultCell, info);
 		}

@@ -44,7 +44,7 @@ public static class StuffUtility
 		return result;
 	}
 
-	public static Vector2 GetAverageContactPoint(ContactPoint2D[] contacts)
+	public static Vector2 GetAverageContactPoint(this ContactPoint2D[] contacts)
 	{
 		Vector2 sum = Vector2.zero;
 		foreach (ContactPoint2D contact in contacts)
@@ -68,6 +68,12 @@ public static class StuffUtility
 		float sin = Mathf.Sin(rad);
 		Vector2 offset = point - pivot;
 		return pivot + new Vector2(offset.x * cos - offset.y * sin, offset.x * sin + offset.y * cos);
+	}
+
+	// The point at 'offset' from 'center', the offset turned by 'angle' degrees around z.
+	public static Vector3 Rotate(this Vector3 center, Vector3 offset, float angle)
+	{
+		return center + Quaternion.Euler(0f, 0f, angle) * offset;
 	}
 
 	public static void Clear(StringBuilder builder)

@@ -131,7 +131,7 @@ public class UnlockAllPacksPopup : GUIPopup
     {
         if (allLevelsPackParticles != null)
         {
-            allLevelsPackParticles.Simulate(Time.unscaledDeltaTime, true, isStopEmitting: false);
+            allLevelsPackParticles.Simulate(Time.unscaledDeltaTime, true, restart: false);
         }
     }
 

@@ -661,10 +661,10 @@ public class Vehicle : CharacterObject
                 CharacterPart part = partsList[i];
                 if (!part.IsDestroyed && part.PartType != CharacterPartType.Wheel)
                 {
-                    Collider2D collider = part.GetComponent<Collider2D>();
-                    if (collider != null)
+                    Collider2D collider0 = part.GetComponent<Collider2D>();
+                    if (collider0 != null)
                     {
-                        if (collider.IsTouchingLayers((int)ground))
+                        if (collider0.IsTouchingLayers((int)ground))
                         {
                             anyOtherPartInTheGround = true;
                             break;

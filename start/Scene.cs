@@ -14,6 +14,52 @@ namespace HappyRacingStart
 		{
 		}
 
+		// A prefab holding one component of the type, its empty references given placeholders.
+		public static T Prefab<T>(string name, Action<T> setup = null) where T : Component
+		{
+			return (T)Prefab(typeof(T), name, component => { if (setup != null) setup((T)component); });
+		}
+
+		public static Component Prefab(Type type, string name, Action<Component> setup = null)
+		{
+			GameObject prefab = EngineHost.CreatePrefab(name);
+			Component component = type == typeof(Transform) ? prefab.transform : prefab.AddComponent(type);
+			if (setup != null)
+			{
+				setup(component);
+			}
+			FillPlaceholders(prefab);
+			return component;
+		}
+
+		// Sets a serialized field, as the inspector would, on the field's declaring class or a base of it.
+		public static void Set(object target, string field, object value)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (info != null)
+				{
+					info.SetValue(target, value);
+					return;
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		public static object Get(object target, string field)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (info != null)
+				{
+					return info.GetValue(target);
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
 		// Gives each empty serialized reference of the prefab's components a blank object of its type, as a scene would.
 		public static void FillPlaceholders(GameObject prefab, int depth = 3)
 		{

@@ -10,7 +10,8 @@ public class tk2dUIItem : MonoBehaviour
 
 	public bool IsPressed { get; private set; }
 
-	// start hooks: each raises its one event, as a touch on the item would; an inactive or disabled item takes no input
+	// start hooks: each raises its one event, as a touch on the item would; an inactive or disabled item takes no input,
+	// nor does any item while the scene's tk2dUIManager has input off
 	public bool RaiseDown()
 	{
 		return Raise(true, OnDown);
@@ -28,7 +29,8 @@ public class tk2dUIItem : MonoBehaviour
 
 	bool Raise(bool pressed, Action e)
 	{
-		if (!isActiveAndEnabled)
+		tk2dUIManager manager = FindObjectOfType<tk2dUIManager>();
+		if (!isActiveAndEnabled || (manager != null && !manager.InputEnabled))
 			return false;
 		IsPressed = pressed;
 		if (e != null)
@@ -63,6 +65,8 @@ public class tk2dUIManager : MonoBehaviour
 			return instance;
 		}
 	}
+
+	public bool InputEnabled { get; set; } = true;
 
 	public bool UseMultiTouch
 	{

@@ -1,0 +1,6 @@
+public enum AbilitiesType
+{
+	Armor,
+	Jump,
+	Balance
+}

@@ -1,0 +1,8 @@
+public enum AnchorType
+{
+	Center,
+	Left,
+	Right,
+	Bottom,
+	Top
+}

@@ -1,0 +1,6 @@
+public enum BackgroundType
+{
+	Brooklyn = 1,
+	Chinatown = 2,
+	Junkyard = 3
+}

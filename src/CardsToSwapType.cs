@@ -1,0 +1,7 @@
+public enum CardsToSwapType
+{
+	None,
+	Left,
+	Right,
+	Both
+}

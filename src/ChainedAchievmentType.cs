@@ -1,0 +1,7 @@
+public enum ChainedAchievmentType
+{
+	HumanTorch,
+	Headless,
+	Multiplayer,
+	Friendship
+}

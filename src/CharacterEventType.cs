@@ -1,0 +1,6 @@
+public enum CharacterEventType
+{
+	None,
+	Dead,
+	Finished
+}

@@ -1,0 +1,8 @@
+public enum CharacterFaceAnimationGroupType
+{
+	Idle,
+	Pain,
+	Fear,
+	Burn,
+	Dead
+}

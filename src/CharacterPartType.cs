@@ -1,0 +1,11 @@
+public enum CharacterPartType
+{
+	Body,
+	Head,
+	Arm,
+	Forearm,
+	Leg,
+	Shin,
+	Butt,
+	Wheel
+}

@@ -1,0 +1,6 @@
+public enum CharacterScreamType
+{
+	None,
+	Male,
+	Female
+}

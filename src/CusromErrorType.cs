@@ -1,0 +1,5 @@
+public enum CusromErrorType
+{
+	AnotherProjectVersion,
+	AuthorizationFail
+}

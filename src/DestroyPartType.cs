@@ -1,0 +1,5 @@
+public enum DestroyPartType
+{
+	hand,
+	leg
+}

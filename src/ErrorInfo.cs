@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ErrorInfo
+{
+	public string code;
+	public string message;
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class FacebookTokenInfo
+{
+	public string tokenAccess;
+	public string tokenRefresh;
+	public string userId;
+}

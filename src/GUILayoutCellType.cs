@@ -1,0 +1,5 @@
+public enum GUILayoutCellType
+{
+	Relative,
+	FixedSize
+}

@@ -1,0 +1,8 @@
+public enum GameMode
+{
+	None,
+	Company,
+	Tutorial,
+	Multiplayer,
+	SinglePlayer
+}

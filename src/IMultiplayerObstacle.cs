@@ -1,0 +1,4 @@
+public interface IMultiplayerObstacle
+{
+	void UpdateMultiplayerObject(float levelTime);
+}

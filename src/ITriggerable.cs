@@ -1,0 +1,5 @@
+public interface ITriggerable
+{
+	void TriggerEnter();
+	void TriggerExit();
+}

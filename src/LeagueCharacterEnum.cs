@@ -1,0 +1,7 @@
+public enum LeagueCharacterEnum
+{
+	None,
+	Silver,
+	Gold,
+	Platina
+}

@@ -1,0 +1,7 @@
+public enum LeagueRewardType
+{
+	ChallengePack,
+	Chest,
+	Gold,
+	MultiplayerPack
+}

@@ -1,0 +1,7 @@
+public enum LeagueType
+{
+	Bronze,
+	Silver,
+	Gold,
+	Platina
+}

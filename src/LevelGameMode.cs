@@ -1,0 +1,4 @@
+public static class LevelGameMode
+{
+	public const GameMode Tutorial = GameMode.Tutorial;
+}

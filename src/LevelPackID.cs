@@ -1,0 +1,5 @@
+public enum LevelPackID
+{
+	easy_city,
+	killing_floors
+}

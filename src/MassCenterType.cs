@@ -1,0 +1,5 @@
+public enum MassCenterType
+{
+	Ground,
+	Air
+}

@@ -1,0 +1,6 @@
+public enum Move
+{
+	None,
+	Left,
+	Right
+}

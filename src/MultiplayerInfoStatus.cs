@@ -1,0 +1,6 @@
+public enum MultiplayerInfoStatus
+{
+	CurrentPlayer,
+	OtherPlayer,
+	WaitingPlayer
+}

@@ -1,0 +1,4 @@
+public enum MultiplayerLevelPackID
+{
+	multiplayer_city
+}

@@ -1,0 +1,6 @@
+public class MultiplayerPack : LevelsPack
+{
+	public MultiplayerPack(string packsDescription, int packNumber) : base(packsDescription, packNumber)
+	{
+	}
+}

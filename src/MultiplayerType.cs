@@ -1,0 +1,8 @@
+public enum MultiplayerType
+{
+	None,
+	Single,
+	Record,
+	WiFi,
+	Tutorial
+}

@@ -1,0 +1,6 @@
+public enum PlayerInfo
+{
+	None,
+	Dead,
+	Win
+}

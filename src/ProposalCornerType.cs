@@ -1,0 +1,10 @@
+public enum ProposalCornerType
+{
+	None,
+	Gift,
+	FreeChest,
+	Starter,
+	Sale,
+	TimerChest,
+	PremiumChest
+}

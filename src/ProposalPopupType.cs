@@ -1,0 +1,11 @@
+public enum ProposalPopupType
+{
+	None,
+	Rate,
+	Sale,
+	Starter,
+	Double,
+	Vip,
+	PurchaseCoins,
+	ChosenCharacter
+}

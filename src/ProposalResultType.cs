@@ -1,0 +1,7 @@
+public enum ProposalResultType
+{
+	None,
+	VideoChest,
+	TutorialChest,
+	PayedVersionChest
+}

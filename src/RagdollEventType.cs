@@ -1,0 +1,6 @@
+public enum RagdollEventType
+{
+	None,
+	RotateLeft,
+	RotateRight
+}

@@ -1,0 +1,5 @@
+public enum RagdollSexType
+{
+	Male,
+	Female
+}

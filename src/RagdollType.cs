@@ -1,0 +1,6 @@
+public enum RagdollType
+{
+	None,
+	Secondary,
+	MainCharacter
+}

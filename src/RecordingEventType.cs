@@ -1,0 +1,13 @@
+public enum RecordingEventType
+{
+	PlayParticleSystem,
+	StopParticleSystem,
+	PlaySound,
+	StopSound,
+	BreakJoint,
+	Character,
+	Respawn,
+	CheckpointPass,
+	SetFire,
+	StopFire
+}

@@ -1,0 +1,7 @@
+public enum ResultPlace
+{
+	Gold,
+	Silver,
+	Brounze,
+	Violet
+}

@@ -1,0 +1,6 @@
+public enum RotateDirection
+{
+	None,
+	Forward,
+	Back
+}

@@ -1,0 +1,10 @@
+public enum RouletteChestType
+{
+	Free,
+	Premium,
+	Tutorial,
+	Video,
+	Season,
+	Multiplayer,
+	MultiplayerYellow
+}

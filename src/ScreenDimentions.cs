@@ -1,0 +1,9 @@
+using UnityEngine;
+
+// The screen's size in pixels.
+public static class ScreenDimentions
+{
+	public static float Width { get { return Screen.width; } }
+
+	public static float Height { get { return Screen.height; } }
+}

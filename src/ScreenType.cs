@@ -1,0 +1,21 @@
+public enum ScreenType
+{
+	None,
+	Menu,
+	Main,
+	Tutorial,
+	Game,
+	Pause,
+	Result,
+	ResultPayed,
+	ResultMultiplayer,
+	Packs,
+	Shop,
+	Settings,
+	SettingsMultiplayer,
+	Leaderboard,
+	Multiplayer,
+	MultiplayerWifi,
+	VersusScreen,
+	DailyGift
+}

@@ -1,0 +1,5 @@
+public class ShopCardInfo
+{
+	public ShopCardType type;
+	public string id;
+}

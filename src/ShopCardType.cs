@@ -1,0 +1,8 @@
+public enum ShopCardType
+{
+	None,
+	Character,
+	Rate,
+	Offer,
+	SecretCharacter
+}

@@ -1,0 +1,7 @@
+public enum SpecialDailyType
+{
+	NoSpecial,
+	First,
+	Second,
+	Third
+}

@@ -1,0 +1,6 @@
+public enum SubscribeType
+{
+	None,
+	InstagramP,
+	InstagramSH
+}

@@ -1,0 +1,6 @@
+public enum TransformMode
+{
+	World,
+	Local,
+	WorldPosition
+}

@@ -1,0 +1,22 @@
+public enum TrickIdentifier
+{
+	BirdInFlight,
+	Backflip,
+	DoubleBackflip,
+	Frontflip,
+	DoubleFrontflip,
+	HeadOff,
+	Hothead,
+	ByeBro,
+	Nosemanual,
+	Manual,
+	OneWheel,
+	Bleeding,
+	BombJumper,
+	Wasted,
+	Loooool,
+	Dumbhead,
+	Armlees,
+	GravityFalls,
+	Hedgehog
+}

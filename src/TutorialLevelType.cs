@@ -1,0 +1,5 @@
+public enum TutorialLevelType
+{
+	Single,
+	Multiplayer
+}

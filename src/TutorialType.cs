@@ -1,0 +1,13 @@
+public enum TutorialType
+{
+	None,
+	FadeIn,
+	FadeOut,
+	TimeSlow,
+	NormalSpeed,
+	CheckAngle,
+	Move,
+	MoveBack,
+	Rotate,
+	ControlType
+}
