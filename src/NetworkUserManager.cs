@@ -246,7 +246,7 @@ public class NetworkUserManager : SingletonMonoBehaviour<NetworkUserManager>
 		return true;
 	}
 
-	// sends with the saved access token; an expired one is renewed with the refresh token once, other 401 errors go to OnGetUnauthorizedError
+	// sends with the saved access token; an expired one is renewed with the refresh token (once), other 401 errors go to OnGetUnauthorizedError
 	private void SendAuthorized(string uri, Dictionary<string, string> fields, Action<HTTPResponse> callback, bool renew)
 	{
 		Action<HTTPResponse> onResponse = (response) =>
@@ -267,7 +267,7 @@ public class NetworkUserManager : SingletonMonoBehaviour<NetworkUserManager>
 				});
 				return;
 			}
-			if (error != null && OnGetUnauthorizedError != null)
+			if (error != null && error.code != TOKEN_EXPIRED && OnGetUnauthorizedError != null)
 			{
 				OnGetUnauthorizedError(error);
 			}

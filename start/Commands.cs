@@ -128,9 +128,11 @@ namespace HappyRacingStart
 
 		private void Screen()
 		{
+			GUIScreen screen = GUIManager.ActiveScreen;
+			GUIPopup popup = GUIManager.ActivePopup;
+			output.WriteLine("screen: " + (screen != null ? screen.Type.ToString() : "none") + ", popup: " + (popup != null && popup.gameObject.activeInHierarchy ? popup.TypePopup.ToString() : "none"));
 			foreach (Transform root in Roots())
 			{
-				output.WriteLine("[" + root.name + "]");
 				foreach (tk2dUIItem item in root.GetComponentsInChildren<tk2dUIItem>())
 				{
 					output.WriteLine("  button " + item.name);
@@ -148,7 +150,7 @@ namespace HappyRacingStart
 		// Where buttons are looked for: the active popup first, then the active screen.
 		private static IEnumerable<Transform> Roots()
 		{
-			return EngineHost.SceneObjects.Where(g => g.activeInHierarchy).Select(g => g.transform);
+			return new Component[] { GUIManager.ActivePopup, GUIManager.ActiveScreen }.Where(control => control != null && control.gameObject.activeInHierarchy).Select(control => control.transform);
 		}
 
 		private static IEnumerable<tk2dUIItem> Buttons()

@@ -9,6 +9,10 @@ namespace HappyRacingStart
 	{
 		public static int Main(string[] args)
 		{
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("HAPPYRACING_SERVER")))
+			{
+				Environment.SetEnvironmentVariable("HAPPYRACING_SERVER", GameServer.Server.Start(0).Url);
+			}
 			Scene.Build();
 			Commands commands = new Commands(Console.Out);
 			string line;

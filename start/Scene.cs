@@ -8,10 +8,174 @@ using UnityEngine;
 
 namespace HappyRacingStart
 {
-	public static class Scene
+	public static partial class Scene
 	{
+		private static readonly Dictionary<ScreenType, Type> screenClasses = new Dictionary<ScreenType, Type>
+		{
+			{ ScreenType.Menu, typeof(MainScreen) }, { ScreenType.Main, typeof(MainScreen) }, { ScreenType.Game, typeof(GameScreen) },
+			{ ScreenType.Pause, typeof(PauseScreen) }, { ScreenType.Result, typeof(ResultScreenNew) }, { ScreenType.ResultPayed, typeof(ResultScreenPayedVersion) },
+			{ ScreenType.ResultMultiplayer, typeof(ResultScreenMultiplayerNew) }, { ScreenType.Packs, typeof(PacksScreen) }, { ScreenType.Shop, typeof(ShopScreen) },
+			{ ScreenType.Settings, typeof(SettingsScreenNew) }, { ScreenType.SettingsMultiplayer, typeof(SettingsScreenNew) },
+			{ ScreenType.Leaderboard, typeof(LeaderboardScreenNew) }, { ScreenType.Multiplayer, typeof(MultiplayerScreen) }, { ScreenType.MultiplayerWifi, typeof(MultiplayerWifiScreen) }
+		};
+
+		private static readonly Dictionary<PopupType, Type> popupClasses = new Dictionary<PopupType, Type>
+		{
+			{ PopupType.MessagePopup, typeof(MessagePopup) }, { PopupType.EnterNickname, typeof(GUIEnterNicknamePopup) }, { PopupType.ChooseControl, typeof(GameControlTypePopup) },
+			{ PopupType.ControlTutorial, typeof(ControlTutorialPopup) }, { PopupType.WhatsNew, typeof(WhatsNewPopup) }, { PopupType.Roulette, typeof(RoulettePopup) },
+			{ PopupType.Try, typeof(TryPopup) }, { PopupType.VideoCharacter, typeof(VideoCharacterPopup) }, { PopupType.InviteCharacter, typeof(InviteCharacterPopup) },
+			{ PopupType.Subscribe, typeof(SubscribeCharacterPopup) }, { PopupType.StarterPack, typeof(StarterPackPopup) }, { PopupType.DoubleCoins, typeof(DoubleCoinsPopup) },
+			{ PopupType.BecomeVipPlayer, typeof(BecomeVipPlayerPopup) }, { PopupType.ProgressLeague, typeof(LeagueProgressPopup) },
+			{ PopupType.UnlockLeagueCharacter, typeof(UnlockLeagueCharacterPopup) }, { PopupType.UnlockSecretCharacter, typeof(UnlockSecretCharacterPopup) },
+			{ PopupType.UpgradeCharacter, typeof(UpgradeCharacterPopup) }
+		};
+
+		// GameManager with its managers prefabs and the game camera, then instantiated: its Awake brings the managers in.
 		public static void Build()
 		{
+			RegisterObstacles();
+			List<GameObject> managers = new List<GameObject>();
+			// The saved progress and the shop first: the other managers read them as they wake.
+			foreach (Type type in typeof(GameManager).Assembly.GetTypes().Where(IsManager).OrderBy(t => t == typeof(StatisticsManager) ? 0 : t == typeof(ShopManager) ? 1 : 2).ThenBy(t => t.Name))
+			{
+				managers.Add(Prefab(type, type.Name, Configure).gameObject);
+			}
+			managers.Add(GuiRoot());
+			GameManager gameManager = Prefab<GameManager>("GameManager", manager =>
+			{
+				Set(manager, "managers", managers);
+				Set(manager, "gameCamera", Prefab<CameraController>("GameCamera", camera => Set(camera, "cachedCamera", camera.gameObject.AddComponent<tk2dCamera>())));
+			});
+			UnityEngine.Object.Instantiate(gameManager.gameObject).name = "GameManager";
+		}
+
+		private static bool IsManager(Type type)
+		{
+			for (Type baseType = type.BaseType; baseType != null; baseType = baseType.BaseType)
+			{
+				if (baseType.IsGenericType && baseType.GetGenericTypeDefinition() == typeof(SingletonMonoBehaviour<>))
+				{
+					return !type.IsAbstract && type != typeof(GameManager) && type != typeof(GUIManager);
+				}
+			}
+			return false;
+		}
+
+		// What a scene gives each manager beyond blank placeholders: its lists and data files.
+		private static void Configure(Component manager)
+		{
+			if (manager is CharacterManager characters)
+			{
+				SetUpCharacterManager(characters);
+			}
+			else if (manager is ShopManager shop)
+			{
+				SetUpShop(shop);
+			}
+			else if (manager is LevelManager levels)
+			{
+				SetUpLevelManager(levels);
+			}
+			else if (manager is ProposalManager proposals)
+			{
+				SetUpProposals(proposals);
+			}
+			else if (manager is GameCenterManager gameCenter)
+			{
+				SetUpGameCenter(gameCenter);
+			}
+			else if (manager is TutorialManager tutorials)
+			{
+				SetUpTutorials(tutorials);
+			}
+			else
+			{
+				SetUpRewards(manager);
+			}
+		}
+
+		// The GUI root: GUIManager over the screen and popup managers, the backdrop, loading and proposal screens.
+		private static GameObject GuiRoot()
+		{
+			return Prefab<GUIManager>("GUI", gui =>
+			{
+				Transform root = gui.transform;
+				Set(gui, "screenManager", Child<GUIScreenManager>(root, "Screens", screens =>
+				{
+					Set(screens, "screens", Enum.GetValues(typeof(ScreenType)).Cast<ScreenType>().Where(t => t != ScreenType.None).Select(Screen).ToList());
+					Set(screens, "screensWithoutSwitchAnimation", new List<ScreenType>());
+					Set(screens, "screensClearingHistory", new List<ScreenType> { ScreenType.Menu, ScreenType.Main });
+					Set(screens, "screensWithoutBackground", new List<ScreenType> { ScreenType.Game, ScreenType.Tutorial });
+					Set(screens, "screensWithoutBanner", new List<ScreenType>());
+					Set(screens, "screensWithComboCounter", new List<ScreenType> { ScreenType.Game });
+					Set(screens, "screensCreateWithLoad", new List<ScreenType>());
+				}));
+				Set(gui, "popupManager", Child<GUIPopupManager>(root, "Popups", popups => Set(popups, "popups", Enum.GetValues(typeof(PopupType)).Cast<PopupType>().Select(Popup).ToList())));
+				Set(gui, "backgroundScreen", Child<GUIBackgroundScreen>(root, "Background", background =>
+				{
+					Set(background, "screensWithGround", new List<ScreenType> { ScreenType.Main, ScreenType.Menu });
+					Set(background, "curve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f)));
+				}));
+				Set(gui, "loadingScreen", Child<GUILoadingScreen>(root, "Loading"));
+				Set(gui, "proposalScreen", Child<GUIProposalScreen>(root, "Proposal"));
+				Set(gui, "guiCharacters", CharacterIds().Select(id => Prefab<GUICharacter>("GUICharacter_" + id, character => Set(character, "characterID", id))).ToList());
+				Child<tk2dUIManager>(root, "UIManager");
+				Set(gui, "guiCamera", Child<tk2dCamera>(root, "GUICamera", camera => camera.CameraSettings.orthographicPixelsPerMeter = 1f));
+			}).gameObject;
+		}
+
+		private static GUIScreen Screen(ScreenType type)
+		{
+			Type component;
+			return (GUIScreen)Prefab(screenClasses.TryGetValue(type, out component) ? component : typeof(GUIScreen), type + "Screen", screen =>
+			{
+				Set(screen, "type", type);
+				if (screen is ShopScreen shop)
+				{
+					SetUpShopScreen(shop);
+				}
+			});
+		}
+
+		private static GUIPopup Popup(PopupType type)
+		{
+			Type component;
+			return (GUIPopup)Prefab(popupClasses.TryGetValue(type, out component) ? component : typeof(GUIPopup), type + "Popup", popup => Set(popup, "typePopup", type));
+		}
+
+		// The nearest concrete kind of an abstract component type (tk2dBaseSprite: tk2dSprite), as a scene would hold.
+		private static Type Concrete(Type type)
+		{
+			return new[] { type.Assembly, typeof(GameManager).Assembly }.Distinct().SelectMany(assembly => assembly.GetTypes())
+				.Where(candidate => !candidate.IsAbstract && !candidate.IsGenericTypeDefinition && type.IsAssignableFrom(candidate))
+				.OrderBy(candidate => Depth(candidate) - Depth(type)).ThenBy(candidate => candidate.Name, StringComparer.Ordinal).FirstOrDefault() ?? type;
+		}
+
+		private static int Depth(Type type)
+		{
+			int depth = 0;
+			for (; type != null; type = type.BaseType)
+			{
+				depth++;
+			}
+			return depth;
+		}
+
+		private static IEnumerable<string> CharacterIds()
+		{
+			return typeof(CharacterID).GetFields(BindingFlags.Public | BindingFlags.Static).Where(field => field.IsLiteral).Select(field => (string)field.GetValue(null));
+		}
+
+		private static T Child<T>(Transform parent, string name, Action<T> setup = null) where T : Component
+		{
+			GameObject child = EngineHost.CreatePrefab(name);
+			child.transform.SetParent(parent, false);
+			T component = child.AddComponent<T>();
+			if (setup != null)
+			{
+				setup(component);
+			}
+			return component;
 		}
 
 		// A prefab holding one component of the type, its empty references given placeholders.
@@ -60,8 +224,9 @@ namespace HappyRacingStart
 			throw new MissingFieldException(target.GetType().Name, field);
 		}
 
-		// Gives each empty serialized reference of the prefab's components a blank object of its type, as a scene would.
-		public static void FillPlaceholders(GameObject prefab, int depth = 3)
+		// Gives each empty serialized reference of the prefab's components a blank object of its type, as a scene would, and
+		// each empty serialized list, array, class or string its empty value, as Unity's serializer does (a Spine name its field's name).
+		public static void FillPlaceholders(GameObject prefab, int depth = 5)
 		{
 			if (depth <= 0)
 			{
@@ -73,21 +238,43 @@ namespace HappyRacingStart
 				{
 					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && !field.IsNotSerialized && field.GetValue(component) as UnityEngine.Object == null)
+						if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && !field.IsNotSerialized && !field.IsInitOnly && field.GetValue(component) == null)
 						{
-							UnityEngine.Object placeholder = Placeholder(field.FieldType, field.Name, component.transform, depth);
-							if (placeholder != null)
-							{
-								field.SetValue(component, placeholder);
-							}
+							field.SetValue(component, EmptyValue(field, component.transform, depth));
 						}
 					}
 				}
 			}
 		}
 
+		private static object EmptyValue(FieldInfo field, Transform parent, int depth)
+		{
+			Type type = field.FieldType;
+			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+			{
+				return Placeholder(type, field.Name, parent, depth);
+			}
+			if (type == typeof(string))
+			{
+				return field.IsDefined(typeof(Spine.Unity.SpineAnimationAttribute), false) || field.IsDefined(typeof(Spine.Unity.SpineEventAttribute), false) || field.IsDefined(typeof(SpriteNameAttribute), false) ? field.Name : string.Empty;
+			}
+			if (type.IsArray)
+			{
+				return Array.CreateInstance(type.GetElementType(), 0);
+			}
+			if ((type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) || (type.IsClass && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null))
+			{
+				return Activator.CreateInstance(type);
+			}
+			return null;
+		}
+
 		private static UnityEngine.Object Placeholder(Type type, string name, Transform parent, int depth)
 		{
+			if (type.IsAbstract && typeof(Component).IsAssignableFrom(type))
+			{
+				type = Concrete(type);
+			}
 			if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Transform)))
 			{
 				GameObject placeholder = EngineHost.CreatePrefab(name);
@@ -97,8 +284,16 @@ namespace HappyRacingStart
 					return placeholder;
 				}
 				Component component = placeholder.AddComponent(type);
+				if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && parent.GetComponentInParent<GUIControl>() != null && placeholder.GetComponent<GUILayoutCell>() == null)
+				{
+					placeholder.AddComponent<GUILayoutCell>();
+				}
 				FillPlaceholders(placeholder, depth - 1);
 				return component;
+			}
+			if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+			{
+				return ScriptableObject.CreateInstance(type);
 			}
 			if (type == typeof(Transform))
 			{
