@@ -82,9 +82,10 @@ namespace UnityEngine
 			}
 		}
 
-		// for tests: every scene object goes without messages (prefabs stay), and Time starts again
+		// for tests: the scene is unloaded as Unity unloads one (OnDisable, OnDestroy; prefabs stay), and Time starts again
 		public static void Reset()
 		{
+			foreach (GameObject g in SceneObjects) DestroyNow(g);
 			foreach (GameObject g in objects)
 				if (!g.transform.root.gameObject.asset) { g.dead = true; foreach (Component c in g.components) c.dead = true; }
 			objects.RemoveAll(g => g.dead);
