@@ -147,6 +147,10 @@ public class Recorder : SingletonMonoBehaviour<Recorder>
 	public static T Read<T>(BinaryReader reader)
 	{
 		byte[] buffer = reader.ReadBytes(Marshal.SizeOf(typeof(T)));
+		if (buffer.Length < Marshal.SizeOf(typeof(T)))
+		{
+			throw new EndOfStreamException("The record ends inside a " + typeof(T).Name);
+		}
 		GCHandle handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 		T data = (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
 		handle.Free();
