@@ -224,8 +224,8 @@ namespace HappyRacingStart
 			throw new MissingFieldException(target.GetType().Name, field);
 		}
 
-		// Gives each empty serialized reference of the prefab's components a blank object of its type, as a scene would, and
-		// each empty serialized list, array, class or string its empty value, as Unity's serializer does (a Spine name its field's name).
+		// Gives each empty serialized reference of the prefab's components a blank object of its type, as a scene would,
+		// then the serialized values their defaults (SerializedDefaults).
 		public static void FillPlaceholders(GameObject prefab, int depth = 5)
 		{
 			if (depth <= 0)
@@ -234,39 +234,69 @@ namespace HappyRacingStart
 			}
 			foreach (Component component in prefab.GetComponentsInChildren<Component>(true).ToArray())
 			{
-				for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
+				foreach (FieldInfo field in SerializedFields(component.GetType()))
 				{
-					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType) && field.GetValue(component) as UnityEngine.Object == null)
 					{
-						if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && !field.IsNotSerialized && !field.IsInitOnly && field.GetValue(component) == null)
-						{
-							field.SetValue(component, EmptyValue(field, component.transform, depth));
-						}
+						field.SetValue(component, Placeholder(field.FieldType, field.Name, component.transform, depth));
 					}
+				}
+			}
+			SerializedDefaults(prefab);
+		}
+
+		// Unity's serializer never leaves a serialized list, array, string or plain [Serializable] class of a script null:
+		// each gets its empty value (a Spine or sprite name its field's name), nested classes too.
+		public static void SerializedDefaults(GameObject root)
+		{
+			foreach (Component component in root.GetComponentsInChildren<Component>(true))
+			{
+				SerializedDefaults(component, 0);
+			}
+		}
+
+		private static void SerializedDefaults(object target, int depth)
+		{
+			foreach (FieldInfo field in SerializedFields(target.GetType()))
+			{
+				Type type = field.FieldType;
+				object value = field.GetValue(target);
+				if (value == null && type == typeof(string))
+				{
+					field.SetValue(target, field.IsDefined(typeof(Spine.Unity.SpineAnimationAttribute), false) || field.IsDefined(typeof(Spine.Unity.SpineEventAttribute), false) || field.IsDefined(typeof(SpriteNameAttribute), false) ? field.Name : string.Empty);
+				}
+				else if (value == null && type.IsArray)
+				{
+					field.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+				}
+				else if (value == null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+				{
+					field.SetValue(target, Activator.CreateInstance(type));
+				}
+				else if (depth < 5 && type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && (value != null || type.GetConstructor(Type.EmptyTypes) != null))
+				{
+					if (value == null)
+					{
+						field.SetValue(target, value = Activator.CreateInstance(type));
+					}
+					SerializedDefaults(value, depth + 1);
 				}
 			}
 		}
 
-		private static object EmptyValue(FieldInfo field, Transform parent, int depth)
+		// Public and [SerializeField] fields of a script and its bases, as the inspector shows them.
+		private static IEnumerable<FieldInfo> SerializedFields(Type type)
 		{
-			Type type = field.FieldType;
-			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+			for (; type != null && type != typeof(MonoBehaviour) && type != typeof(Component) && type != typeof(object); type = type.BaseType)
 			{
-				return Placeholder(type, field.Name, parent, depth);
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && !field.IsNotSerialized && !field.IsInitOnly)
+					{
+						yield return field;
+					}
+				}
 			}
-			if (type == typeof(string))
-			{
-				return field.IsDefined(typeof(Spine.Unity.SpineAnimationAttribute), false) || field.IsDefined(typeof(Spine.Unity.SpineEventAttribute), false) || field.IsDefined(typeof(SpriteNameAttribute), false) ? field.Name : string.Empty;
-			}
-			if (type.IsArray)
-			{
-				return Array.CreateInstance(type.GetElementType(), 0);
-			}
-			if ((type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) || (type.IsClass && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null))
-			{
-				return Activator.CreateInstance(type);
-			}
-			return null;
 		}
 
 		private static UnityEngine.Object Placeholder(Type type, string name, Transform parent, int depth)

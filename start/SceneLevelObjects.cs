@@ -293,49 +293,5 @@ namespace HappyRacingStart
 			return ragdolls;
 		}
 		#endregion
-
-		#region Serialized defaults
-		// Unity never leaves a serialized list, array or plain [Serializable] class of the game null: each gets its empty default.
-		private static void SerializedDefaults(GameObject root)
-		{
-			foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
-			{
-				SerializedDefaults(behaviour, 0);
-			}
-		}
-
-		private static void SerializedDefaults(object target, int depth)
-		{
-			for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					Type fieldType = field.FieldType;
-					object value = field.GetValue(target);
-					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsNotSerialized || field.IsInitOnly)
-					{
-						continue;
-					}
-					if (value == null && fieldType.IsArray && fieldType.GetArrayRank() == 1)
-					{
-						field.SetValue(target, Array.CreateInstance(fieldType.GetElementType(), 0));
-					}
-					else if (value == null && fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
-					{
-						field.SetValue(target, Activator.CreateInstance(fieldType));
-					}
-					else if (depth < 5 && fieldType.IsClass && !fieldType.IsAbstract && fieldType.Assembly == typeof(ObstacleBase).Assembly && fieldType.IsDefined(typeof(SerializableAttribute), false)
-						&& !typeof(UnityEngine.Object).IsAssignableFrom(fieldType) && !typeof(Delegate).IsAssignableFrom(fieldType) && (value != null || fieldType.GetConstructor(Type.EmptyTypes) != null))
-					{
-						if (value == null)
-						{
-							field.SetValue(target, value = Activator.CreateInstance(fieldType));
-						}
-						SerializedDefaults(value, depth + 1);
-					}
-				}
-			}
-		}
-		#endregion
 	}
 }
