@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // Issues 5 and 6: level progress and its saving, and the rules the play rests on (stars, coins, tricks, damage, mines).
-public class ProgressAndLevelTests : IDisposable
+public class ProgressAndLevelTests
 {
 	private readonly Commands commands = new Commands(TextWriter.Null);
 
@@ -62,6 +62,24 @@ public class ProgressAndLevelTests : IDisposable
 	}
 
 	[Fact]
+	public void TricksPayTheirRewardAndACounterOnlyWhenCountedEnough()
+	{
+		Boot();
+		Character character = Play("level_1_1").LevelCharacter;
+		TrickManager tricks = TrickManager.Instance;
+		tricks.RegisterTrick(TrickIdentifier.Backflip, character);
+		Assert.Equal(50, tricks.CompletedTricksReward);
+		tricks.RegisterTrick(TrickIdentifier.Wasted, character);
+		commands.Run("frames 200");
+		Assert.Equal(50, tricks.CompletedTricksReward);
+		tricks.RegisterTrick(TrickIdentifier.Wasted, character);
+		commands.Run("frames 30");
+		tricks.RegisterTrick(TrickIdentifier.Wasted, character);
+		commands.Run("frames 200");
+		Assert.Equal(50 + 2 * 50, tricks.CompletedTricksReward);
+	}
+
+	[Fact]
 	public void DamageDestroysPartAndHeadLossKillsRider()
 	{
 		Boot();
@@ -102,20 +120,9 @@ public class ProgressAndLevelTests : IDisposable
 		Assert.False(mine.gameObject.activeSelf);
 	}
 
-	// Ends the game as Unity would on quitting: OnDestroy unhooks its static events, so no later game hears them.
-	public void Dispose()
-	{
-		foreach (GameObject root in EngineHost.SceneObjects)
-		{
-			UnityEngine.Object.Destroy(root);
-		}
-		EngineHost.Frame();
-	}
-
 	// Boots the game with the tutorial passed and prefs in the given (or a fresh) folder; returns the folder.
 	private string Boot(string data = null)
 	{
-		Dispose();
 		EngineHost.Reset();
 		data = data ?? Path.Combine(Path.GetTempPath(), "hr-" + Guid.NewGuid());
 		Environment.SetEnvironmentVariable("HAPPYRACING_DATA", data);
