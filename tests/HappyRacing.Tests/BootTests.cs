@@ -51,4 +51,21 @@ public class BootTests
 		GUIManager.InputEnable(second);
 		Assert.True(tk2dUIManager.Instance.InputEnabled);
 	}
+
+	[Fact]
+	public void PopupsQueueAndShowOneAtATime()
+	{
+		Boot(true);
+		bool firstClosed = false;
+		GUIManager.ShowPopup(PopupType.NoInternet, popup => firstClosed = true);
+		GUIManager.ShowPopup(PopupType.Rate);
+		Commands.Frames(60);
+		Assert.Equal(PopupType.NoInternet, GUIManager.ActivePopup.TypePopup);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<GUIPopup>());
+		new Commands(TextWriter.Null).Run("click buttonClose");
+		Commands.Frames(60);
+		Assert.True(firstClosed);
+		Assert.Equal(PopupType.Rate, GUIManager.ActivePopup.TypePopup);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<GUIPopup>());
+	}
 }
