@@ -134,6 +134,10 @@ namespace HappyRacingStart
 				{
 					SetUpShopScreen(shop);
 				}
+				else if (screen is PacksScreen)
+				{
+					Set(screen, "packItemPrefab", PackItem());
+				}
 			});
 		}
 
@@ -159,6 +163,16 @@ namespace HappyRacingStart
 				depth++;
 			}
 			return depth;
+		}
+
+		// A pack's card: its button on the root (PacksScreen names it pack_<id>) and eight level cells, buttonLevel1..8.
+		private static GUILevelPackItem PackItem()
+		{
+			return Prefab<GUILevelPackItem>("PackItem", item =>
+			{
+				item.gameObject.AddComponent<tk2dUIItem>();
+				Set(item, "cellsLevels", Enumerable.Range(1, 8).Select(number => Child<GUILevel>(item.transform, "Level" + number, level => Set(level, "button", Child<tk2dUIItem>(level.transform, "buttonLevel" + number)))).ToArray());
+			});
 		}
 
 		private static IEnumerable<string> CharacterIds()
@@ -243,6 +257,25 @@ namespace HappyRacingStart
 				}
 			}
 			SerializedDefaults(prefab);
+			LookUpSpineEvents(prefab);
+		}
+
+		// The inspector binds each [SpineEvent] name to its skeleton's data: the event is looked up there, so the blank
+		// skeleton raises it when an animation ends.
+		private static void LookUpSpineEvents(GameObject prefab)
+		{
+			foreach (Component component in prefab.GetComponentsInChildren<Component>(true))
+			{
+				foreach (FieldInfo field in SerializedFields(component.GetType()))
+				{
+					Spine.Unity.SpineEventAttribute spineEvent = (Spine.Unity.SpineEventAttribute)Attribute.GetCustomAttribute(field, typeof(Spine.Unity.SpineEventAttribute));
+					Spine.Unity.SkeletonAnimation skeleton = spineEvent != null ? SerializedFields(component.GetType()).FirstOrDefault(data => data.Name == spineEvent.dataField)?.GetValue(component) as Spine.Unity.SkeletonAnimation : null;
+					if (skeleton != null)
+					{
+						skeleton.Skeleton.Data.FindEvent((string)field.GetValue(component));
+					}
+				}
+			}
 		}
 
 		// Unity's serializer never leaves a serialized list, array, string or plain [Serializable] class of a script null:
@@ -307,14 +340,19 @@ namespace HappyRacingStart
 			}
 			if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Transform)))
 			{
+				// A template the code instantiates (a "...Prefab" or "template..." field) is a project asset, not a child.
+				bool template = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || name.StartsWith("template", StringComparison.OrdinalIgnoreCase);
 				GameObject placeholder = EngineHost.CreatePrefab(name);
-				placeholder.transform.SetParent(parent, false);
+				if (!template)
+				{
+					placeholder.transform.SetParent(parent, false);
+				}
 				if (type == typeof(GameObject))
 				{
 					return placeholder;
 				}
 				Component component = placeholder.AddComponent(type);
-				if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && parent.GetComponentInParent<GUIControl>() != null && placeholder.GetComponent<GUILayoutCell>() == null)
+				if (template && parent.GetComponentInParent<GUIControl>() != null && placeholder.GetComponent<GUILayoutCell>() == null)
 				{
 					placeholder.AddComponent<GUILayoutCell>();
 				}
