@@ -30,7 +30,8 @@ namespace UnityEngine
 		public static IEnumerable<GameObject> SceneObjects { get { return objects.Where(g => !g.dead && !g.asset && g.transform.parentT is null).ToArray(); } }
 
 		// an asset: it and everything under it get no messages, are not found and take no part in the loop until instantiated
-		public static GameObject CreatePrefab(string name) { var g = new GameObject(name); g.asset = true; return g; }
+		// (so the Find queries don't walk it: it leaves the scene's list it was added to last)
+		public static GameObject CreatePrefab(string name) { var g = new GameObject(name); g.asset = true; objects.RemoveAt(objects.Count - 1); return g; }
 
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
@@ -82,13 +83,14 @@ namespace UnityEngine
 			}
 		}
 
-		// for tests: the scene is unloaded as Unity unloads one (OnDisable, OnDestroy; prefabs stay), and Time starts again
+		// for tests: the scene is unloaded as Unity unloads one (OnDisable, OnDestroy), and Time starts again; prefabs made so far
+		// stay usable but are no longer walked by the Find queries
 		public static void Reset()
 		{
 			foreach (GameObject g in SceneObjects) DestroyNow(g);
 			foreach (GameObject g in objects)
 				if (!g.transform.root.gameObject.asset) { g.dead = true; foreach (Component c in g.components) c.dead = true; }
-			objects.RemoveAll(g => g.dead);
+			objects.Clear();
 			behaviours.RemoveAll(b => b.dead);
 			running.Clear(); timers.Clear(); doomed.Clear();
 			Time.now = Time.unscaled = Time.fixedNow = fixedLag = 0;
