@@ -1006,7 +1006,8 @@ public class GameScreen: GUIScreen
 				
 				if(SingletonMonoBehaviour<ProposalManager>.Instance.IsRecommendedAvalaible)
 				{
-					GUIManager.ShowPopup(PopupType.Try);
+					StoreItemCharacter recommended = Array.Find(SingletonMonoBehaviour<ProposalManager>.Instance.CurrentRecommended, obj => !obj.CanChoose);
+					if(recommended != null) SingletonMonoBehaviour<ProposalManager>.Instance.GetRecommendedCharacter(recommended.CharacterID);
 				}
 
 				tapToStartControl.Show("ui.game.taptostart", true);

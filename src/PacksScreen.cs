@@ -5,6 +5,7 @@ using UnityEngine;
 // The campaign's level packs (ScreenType.Packs): one card per LevelManager pack (its button is named "pack_<id>"); an
 // open pack chosen is shown alone with its levels (OnLevelsSelected(true)), Back returns to all packs, then to the main
 // menu. On show it opens the packs that the stars now unlock, and a pack reward that the result screen left to open.
+// A locked pack tapped offers all packs (UnlockAllPacksPopup); once they are bought, the cards show them open.
 public class PacksScreen : GUIScreen
 {
 	#region Variables
@@ -22,11 +23,13 @@ public class PacksScreen : GUIScreen
 	private void OnEnable()
 	{
 		backButton.OnClick += BackButton_OnClick;
+		UnlockAllPacksPopup.OnUnlockPacksBuy += ShowPacks;
 	}
 
 	private void OnDisable()
 	{
 		backButton.OnClick -= BackButton_OnClick;
+		UnlockAllPacksPopup.OnUnlockPacksBuy -= ShowPacks;
 	}
 	#endregion
 
@@ -47,6 +50,7 @@ public class PacksScreen : GUIScreen
 			LevelsPack pack = packs[i];
 			GUILevelPackItem item = Instantiate(packItemPrefab, packsContent);
 			item.InitLevelsPack(pack, i);
+			item.OnLockClick += obj => GUIManager.ShowPopup(PopupType.UnlockAllPacks);
 			packItems.Add(item);
 			tk2dUIItem button = item.GetComponent<tk2dUIItem>();
 			if (button != null)

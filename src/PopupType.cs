@@ -26,5 +26,6 @@ public enum PopupType
 	ProgressLeague,
 	UnlockLeagueCharacter,
 	UnlockSecretCharacter,
-	UpgradeCharacter
+	UpgradeCharacter,
+	UnlockAllPacks
 }

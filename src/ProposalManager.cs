@@ -1500,6 +1500,10 @@ public class ProposalManager : SingletonMonoBehaviour<ProposalManager>
         {
             if(IsRecommendedFree)
             {
+                if(callback != null)
+                {
+                    callback(true);
+                }
                 SetFreeCharacter();
                 characterFree = null;
                 SingletonMonoBehaviour<GameManager>.Instance.RestartGame();

@@ -12,6 +12,7 @@ namespace HappyRacingStart
 	{
 		private static readonly Dictionary<ScreenType, Type> screenClasses = new Dictionary<ScreenType, Type>
 		{
+			{ ScreenType.DailyGift, typeof(DailyGiftScreen) },
 			{ ScreenType.Menu, typeof(MainScreen) }, { ScreenType.Main, typeof(MainScreen) }, { ScreenType.Game, typeof(GameScreen) },
 			{ ScreenType.Pause, typeof(PauseScreen) }, { ScreenType.Result, typeof(ResultScreenNew) }, { ScreenType.ResultPayed, typeof(ResultScreenPayedVersion) },
 			{ ScreenType.ResultMultiplayer, typeof(ResultScreenMultiplayerNew) }, { ScreenType.Packs, typeof(PacksScreen) }, { ScreenType.Shop, typeof(ShopScreen) },
@@ -21,6 +22,7 @@ namespace HappyRacingStart
 
 		private static readonly Dictionary<PopupType, Type> popupClasses = new Dictionary<PopupType, Type>
 		{
+			{ PopupType.NoAds, typeof(NoAdsPopup) }, { PopupType.PremiumChest, typeof(PremiumChestPopup) }, { PopupType.Rate, typeof(RatePopup) }, { PopupType.UnlockAllPacks, typeof(UnlockAllPacksPopup) },
 			{ PopupType.MessagePopup, typeof(MessagePopup) }, { PopupType.EnterNickname, typeof(GUIEnterNicknamePopup) }, { PopupType.ChooseControl, typeof(GameControlTypePopup) },
 			{ PopupType.ControlTutorial, typeof(ControlTutorialPopup) }, { PopupType.WhatsNew, typeof(WhatsNewPopup) }, { PopupType.Roulette, typeof(RoulettePopup) },
 			{ PopupType.Try, typeof(TryPopup) }, { PopupType.VideoCharacter, typeof(VideoCharacterPopup) }, { PopupType.InviteCharacter, typeof(InviteCharacterPopup) },
@@ -171,6 +173,10 @@ namespace HappyRacingStart
 			return Prefab<GUILevelPackItem>("PackItem", item =>
 			{
 				item.gameObject.AddComponent<tk2dUIItem>();
+				// the lock button sits on the lock, shown only while the pack is locked
+				Spine.Unity.SkeletonAnimation lockAnimation = Child<Spine.Unity.SkeletonAnimation>(item.transform, "lockSkeletonAnimation");
+				Set(item, "lockSkeletonAnimation", lockAnimation);
+				Set(item, "buttonLockLevelPack", Child<tk2dUIItem>(lockAnimation.transform, "buttonLockLevelPack"));
 				Set(item, "cellsLevels", Enumerable.Range(1, 8).Select(number => Child<GUILevel>(item.transform, "Level" + number, level => Set(level, "button", Child<tk2dUIItem>(level.transform, "buttonLevel" + number)))).ToArray());
 			});
 		}

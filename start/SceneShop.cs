@@ -67,6 +67,7 @@ namespace HappyRacingStart
 		public static void SetUpProposals(ProposalManager proposals)
 		{
 			Set(proposals, "recommendedCharacters", Resources.Load<TextAsset>("RecommendedCharacters"));
+			Set(proposals, "countFreeRecommended", 2);
 		}
 
 		// The reward and link settings of SubscribeManager, InviteManager, SinglePlayerRewardManager, LeagueProgressRewardManager; other managers need none.
