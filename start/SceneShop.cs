@@ -26,6 +26,8 @@ namespace HappyRacingStart
 				ShopCharacter(CharacterID.Ahab, "specialLeagueType", LeagueCharacterEnum.Gold),
 				ShopCharacter(CharacterID.Pinky, "specialLeagueType", LeagueCharacterEnum.Platina),
 				ShopCharacter(CharacterID.Graham, "specialDailyType", SpecialDailyType.First),
+				ShopCharacter(CharacterID.Couple, "specialDailyType", SpecialDailyType.Second),
+				ShopCharacter(CharacterID.Terrance, "specialDailyType", SpecialDailyType.Third),
 				ShopCharacter(CharacterID.Kim, "subscribeType", SubscribeType.InstagramP, "isFreeCharacter", true),
 				ShopCharacter(CharacterID.MiniRider, "specialInviteType", InviteManager.InviteType.PSubscribe, "isFreeCharacter", true)
 			};
@@ -68,6 +70,7 @@ namespace HappyRacingStart
 		{
 			Set(proposals, "recommendedCharacters", Resources.Load<TextAsset>("RecommendedCharacters"));
 			Set(proposals, "countFreeRecommended", 2);
+			Set(proposals, "resultsBetweenForcedPopup", 3);
 		}
 
 		// The reward and link settings of SubscribeManager, InviteManager, SinglePlayerRewardManager, LeagueProgressRewardManager; other managers need none.
