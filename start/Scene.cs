@@ -258,6 +258,7 @@ namespace HappyRacingStart
 			}
 			SerializedDefaults(prefab);
 			LookUpSpineEvents(prefab);
+			SetUpSkeletons(prefab);
 		}
 
 		// The inspector binds each [SpineEvent] name to its skeleton's data: the event is looked up there, so the blank

@@ -3,7 +3,8 @@ using UnityEngine;
 
 namespace Spine.Unity
 {
-	// Time goes on through the player loop's Update (Time.deltaTime) and through Update(float) that the game calls itself, both times timeScale.
+	// Time goes on through the player loop's Update (Time.deltaTime, or Time.unscaledDeltaTime when unscaledTime is set, so it goes on
+	// while the game is paused) and through Update(float) that the game calls itself, both times timeScale.
 	[RequireComponent(typeof(MeshRenderer))]
 	public class SkeletonAnimation : MonoBehaviour
 	{
@@ -11,6 +12,7 @@ namespace Spine.Unity
 		[SerializeField] string _animationName;
 		public bool loop;
 		public float timeScale = 1;
+		public bool unscaledTime;
 		Skeleton skel;
 		AnimationState anim;
 		SkeletonData own;
@@ -39,7 +41,7 @@ namespace Spine.Unity
 			Initialize(false);
 		}
 
-		void Update() { Update(Time.deltaTime); }
+		void Update() { Update(unscaledTime ? Time.unscaledDeltaTime : Time.deltaTime); }
 
 		public void Update(float deltaTime)
 		{
