@@ -26,6 +26,8 @@ public class MultiplayerLevel : CompanyLevel
 				player.CurrentCharacter.CachedTransform.parent = CachedTransform;
 				player.CurrentCharacter.CachedTransform.position = levelStartPlatform.CachedTransform.position;
 				player.CurrentCharacter.InitCharacter();
+				player.OnFinished += Player_OnFinished;
+				player.OnDead += Player_OnDead;
 			}
 		}
 	}
@@ -52,8 +54,30 @@ public class MultiplayerLevel : CompanyLevel
 			if (playersList[i].CurrentCharacter != levelCharater)
 			{
 				playersList[i].CurrentCharacter.DeinitCharacter();
+				playersList[i].OnFinished -= Player_OnFinished;
+				playersList[i].OnDead -= Player_OnDead;
 			}
 		}
+	}
+
+	// the room keeps the places: each racer's is taken as it finishes
+	protected override void FinishPlatform_OnFinishLevel()
+	{
+		base.FinishPlatform_OnFinishLevel();
+		MultiplayerRoom room = SingletonMonoBehaviour<MultiplayerGameManager>.Instance.Room;
+		room.SetFinished(room.CurrentID, true);
+	}
+	#endregion
+
+	#region Players events
+	private void Player_OnFinished(MultiplayerPlayerBase player)
+	{
+		SingletonMonoBehaviour<MultiplayerGameManager>.Instance.Room.SetFinished(player.ConnectionID, true);
+	}
+
+	private void Player_OnDead(MultiplayerPlayerBase player)
+	{
+		SingletonMonoBehaviour<MultiplayerGameManager>.Instance.Room.SetDead(player.ConnectionID, true);
 	}
 	#endregion
 

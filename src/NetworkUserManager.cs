@@ -213,15 +213,16 @@ public class NetworkUserManager : SingletonMonoBehaviour<NetworkUserManager>
 		}, true);
 	}
 
+	// the notification first: the main screen leads on from it, and its caller's callback then finds the way taken
 	private void FinishUserInfo(bool result, Action<bool> callback)
 	{
-		if (callback != null)
-		{
-			callback(result);
-		}
 		if (OnGetUserDataInfo != null)
 		{
 			OnGetUserDataInfo(result);
+		}
+		if (callback != null)
+		{
+			callback(result);
 		}
 	}
 

@@ -12,6 +12,7 @@ namespace HappyRacingStart
 	{
 		private static readonly Dictionary<ScreenType, Type> screenClasses = new Dictionary<ScreenType, Type>
 		{
+			{ ScreenType.VersusScreen, typeof(VersusScreen) },
 			{ ScreenType.Menu, typeof(MainScreen) }, { ScreenType.Main, typeof(MainScreen) }, { ScreenType.Game, typeof(GameScreen) },
 			{ ScreenType.Pause, typeof(PauseScreen) }, { ScreenType.Result, typeof(ResultScreenNew) }, { ScreenType.ResultPayed, typeof(ResultScreenPayedVersion) },
 			{ ScreenType.ResultMultiplayer, typeof(ResultScreenMultiplayerNew) }, { ScreenType.Packs, typeof(PacksScreen) }, { ScreenType.Shop, typeof(ShopScreen) },
@@ -21,6 +22,7 @@ namespace HappyRacingStart
 
 		private static readonly Dictionary<PopupType, Type> popupClasses = new Dictionary<PopupType, Type>
 		{
+			{ PopupType.Login, typeof(LoginPopup) },
 			{ PopupType.MessagePopup, typeof(MessagePopup) }, { PopupType.EnterNickname, typeof(GUIEnterNicknamePopup) }, { PopupType.ChooseControl, typeof(GameControlTypePopup) },
 			{ PopupType.ControlTutorial, typeof(ControlTutorialPopup) }, { PopupType.WhatsNew, typeof(WhatsNewPopup) }, { PopupType.Roulette, typeof(RoulettePopup) },
 			{ PopupType.Try, typeof(TryPopup) }, { PopupType.VideoCharacter, typeof(VideoCharacterPopup) }, { PopupType.InviteCharacter, typeof(InviteCharacterPopup) },
@@ -137,6 +139,10 @@ namespace HappyRacingStart
 				else if (screen is PacksScreen)
 				{
 					Set(screen, "packItemPrefab", PackItem());
+				}
+				else if (screen is VersusScreen)
+				{
+					Set(screen, "quickRacePlayersList", Enumerable.Range(1, 4).Select(number => Child<GUIQuickRacePlayerInfo>(screen.transform, "player" + number)).ToList());
 				}
 			});
 		}
