@@ -213,10 +213,11 @@ public class NetworkUserManager : SingletonMonoBehaviour<NetworkUserManager>
 		}, true);
 	}
 
-	// the notification first: the main screen leads on from it, and its caller's callback then finds the way taken
+	// the user come, the notification goes first: the main screen leads on from it and the caller's callback finds the way
+	// taken; a failure is left to the caller (the main screen shows the Login popup)
 	private void FinishUserInfo(bool result, Action<bool> callback)
 	{
-		if (OnGetUserDataInfo != null)
+		if (result && OnGetUserDataInfo != null)
 		{
 			OnGetUserDataInfo(result);
 		}
