@@ -1,0 +1,104 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using HappyRacingStart;
+using UnityEngine;
+using Xunit;
+
+// Issue 14: the quick race against a recorded ghost from the server, and signing in again from the Login popup.
+public class QuickRaceAndLoginTests
+{
+	private readonly Commands commands = new Commands(TextWriter.Null);
+
+	private static GameServer.Server Boot(string prefs)
+	{
+		EngineHost.Reset();
+		CustomPlayerPrefs.Save();
+		string data = Path.Combine(Path.GetTempPath(), "hr-quick-" + Guid.NewGuid());
+		Directory.CreateDirectory(data);
+		File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"Tutorial_Pass_Phase1\":\"1\",\"Tutorial_Pass_Phase2\":\"1\",\"Tutorial_Pass_Phase3\":\"1\"" + prefs + "}");
+		Environment.SetEnvironmentVariable("HAPPYRACING_DATA", data);
+		GameServer.Server server = GameServer.Server.Start();
+		Environment.SetEnvironmentVariable("HAPPYRACING_SERVER", server.Url);
+		Scene.Build();
+		Commands.Frames(120);
+		return server;
+	}
+
+	// Runs frames with a short real sleep until done, for at most ten seconds.
+	private static bool Pump(Func<bool> done)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done() && watch.ElapsedMilliseconds < 10000)
+		{
+			EngineHost.Frame();
+			Thread.Sleep(1);
+		}
+		return done();
+	}
+
+	[Fact]
+	public void QuickRaceAgainstAGhostRunsToItsResultAndUploadsTheOwnGhost()
+	{
+		GameServer.Server server = Boot(string.Empty);
+		try
+		{
+			// another player's finished ghost of the level, on the server
+			Character racer = CharacterManager.Instance.CreateCharacter(CharacterID.Hipster);
+			Recorder.Instance.StartRecord(racer, "multiplayer_1");
+			Recorder.Instance.StopRecord(true);
+			UnityEngine.Object.Destroy(racer.gameObject);
+			lock (server.Data)
+			{
+				server.Data.Users.Add(new GameServer.ServerData.User { Id = "ghost", Nickname = "Ghost", CountryCode = "DE" });
+				server.Data.Tracks.Add(new GameServer.ServerData.Track { Id = "t1", Owner = "ghost", Level = "multiplayer_1", Character = CharacterID.Hipster, Time = 1000, File = Recorder.Instance.RecordData });
+			}
+			bool? signedIn = null;
+			NetworkUserManager.Instance.TryAutologinUserWithGamecenter(result => signedIn = result);
+			Assert.True(Pump(() => signedIn == true));
+
+			GUIManager.ShowNextScreen(ScreenType.VersusScreen);
+			MultiplayerRoom room = MultiplayerGameManager.Instance.Room;
+			Assert.True(Pump(() => LevelManager.Instance.CurrentLevel is MultiplayerLevel level && level.IsActiveLevel));
+			Assert.Equal(2, room.MaxPlayersCount);
+			Assert.Equal("Ghost", room.GetUserInformation(1).userName);
+			Commands.Frames(60);
+			commands.Run("touch FinishPlatform Body");
+			GameServer.ServerData.User user = server.Data.Users.Single(u => u.Id != "ghost");
+			Assert.True(Pump(() => GUIManager.ActiveScreen.Type == ScreenType.ResultMultiplayer && server.Data.Tracks.Count == 2 && user.Rating != 0));
+			Assert.Equal(2, room.GetUserInformation(room.CurrentID).place);
+			Assert.Equal(server.Data.RewardPoints[1], user.Rating);
+			Assert.Equal("multiplayer_1", server.Data.Tracks[1].Level);
+			Assert.Equal(user.Id, server.Data.Tracks[1].Owner);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HAPPYRACING_SERVER", null);
+			server.Stop();
+		}
+	}
+
+	[Fact]
+	public void RefusedTokenSignsInAgainFromTheLoginPopup()
+	{
+		GameServer.Server server = Boot(",\"Is_Nickname_Selected\":\"1\",\"network_user_token_access\":\"refused\",\"network_user_token_refresh\":\"refused\"");
+		try
+		{
+			commands.Run("click buttonBackground");
+			Commands.Frames(30);
+			commands.Run("click buttonOnlineRace");
+			Assert.True(Pump(() => GUIManager.ActivePopup != null && GUIManager.ActivePopup.TypePopup == PopupType.Login && GUIManager.IsInputEnabled));
+			commands.Run("click buttonDeviceLogin");
+			Assert.True(Pump(() => GUIManager.ActiveScreen.Type == ScreenType.Shop));
+			Assert.NotNull(NetworkUserManager.Instance.CurrentNetworkUser);
+			Assert.NotEqual("refused", CustomPlayerPrefs.GetString("network_user_token_access"));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HAPPYRACING_SERVER", null);
+			server.Stop();
+		}
+	}
+}
