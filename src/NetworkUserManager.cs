@@ -213,15 +213,17 @@ public class NetworkUserManager : SingletonMonoBehaviour<NetworkUserManager>
 		}, true);
 	}
 
+	// the user come, the notification goes first: the main screen leads on from it and the caller's callback finds the way
+	// taken; a failure is left to the caller (the main screen shows the Login popup)
 	private void FinishUserInfo(bool result, Action<bool> callback)
 	{
+		if (result && OnGetUserDataInfo != null)
+		{
+			OnGetUserDataInfo(result);
+		}
 		if (callback != null)
 		{
 			callback(result);
-		}
-		if (OnGetUserDataInfo != null)
-		{
-			OnGetUserDataInfo(result);
 		}
 	}
 
