@@ -1,10 +1,42 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 public class MultiplayerLevel : CompanyLevel
 {
+	#region Constants
+	private const float RESPAWN_DELAY = 1.2f;
+	#endregion
+
 	#region Variables
 	protected Move rotateType = Move.None;
+	#endregion
+
+	#region Properties
+	// the started connection of a WiFi race, while it is connected
+	private BaseNetworkConnection Connection
+	{
+		get
+		{
+			MultiplayerGameManager manager = SingletonMonoBehaviour<MultiplayerGameManager>.Instance;
+			BaseNetworkConnection connection = null;
+			if (manager.NetworkClient.IsStarted)
+			{
+				connection = manager.NetworkClient;
+			}
+			else if (manager.NetworkServer.IsStarted)
+			{
+				connection = manager.NetworkServer;
+			}
+			return connection != null && connection.IsConnected ? connection : null;
+		}
+	}
+
+	private MultiplayerRoom Room
+	{
+		get { return SingletonMonoBehaviour<MultiplayerGameManager>.Instance.Room; }
+	}
 	#endregion
 
 	#region Level implementation
@@ -16,17 +48,29 @@ public class MultiplayerLevel : CompanyLevel
 			playersList.AddRange(players);
 		}
 		base.InitLevel(newBack, character, callback, players);
+		SingletonMonoBehaviour<MessageManager>.Instance.ResetFrames();
 
 		for (int i = 0; i < playersList.Count; i++)
 		{
 			MultiplayerPlayerBase player = playersList[i];
 			player.CachedTransform.parent = CachedTransform;
+			player.CheckPointPosition = levelStartPlatform.CachedTransform.position;
 			if (player.CurrentCharacter != character)
 			{
 				player.CurrentCharacter.CachedTransform.parent = CachedTransform;
 				player.CurrentCharacter.CachedTransform.position = levelStartPlatform.CachedTransform.position;
 				player.CurrentCharacter.InitCharacter();
 			}
+		}
+	}
+
+	public override void UpdateLevel(float deltaTime)
+	{
+		base.UpdateLevel(deltaTime);
+		BaseNetworkConnection connection = Connection;
+		if (isActiveLevel && connection != null)
+		{
+			SingletonMonoBehaviour<MessageManager>.Instance.SendMovementMessage(Room.CurrentID, this, LevelTime, connection);
 		}
 	}
 
@@ -53,6 +97,66 @@ public class MultiplayerLevel : CompanyLevel
 			{
 				playersList[i].CurrentCharacter.DeinitCharacter();
 			}
+		}
+	}
+	#endregion
+
+	#region Own rider
+	// what MessageManager's handlers do for the other riders, done here for the own one and told to them
+	protected override void Character_OnMainRagdollDead()
+	{
+		MultiplayerPlayerBase player = playersList.Find(p => p.ConnectionID == Room.CurrentID);
+		if (!isRagdollDead && !levelFinished && player != null)
+		{
+			player.VanishPlayer(RESPAWN_DELAY);
+			Room.SetDead(Room.CurrentID, true);
+			SendCharacterEvent(CharacterEventType.Dead);
+			StartCoroutine(RespawnAfterDelay(player));
+		}
+		base.Character_OnMainRagdollDead();
+	}
+
+	protected override void FinishPlatform_OnFinishLevel()
+	{
+		base.FinishPlatform_OnFinishLevel();
+		Room.SetFinished(Room.CurrentID, true);
+		SendCharacterEvent(CharacterEventType.Finished);
+	}
+
+	// a new rider of the same character at the last checkpoint passed
+	private IEnumerator RespawnAfterDelay(MultiplayerPlayerBase player)
+	{
+		yield return new WaitForSeconds(RESPAWN_DELAY);
+		if (isActiveLevel && !levelFinished)
+		{
+			Character deadCharacter = player.CurrentCharacter;
+			Character character = SingletonMonoBehaviour<CharacterManager>.Instance.CreateCharacter(deadCharacter.CharacterID);
+			deadCharacter.DeinitCharacter();
+			Destroy(deadCharacter.gameObject);
+			player.SetCharacter(player.ConnectionID, character, player.CharacterUpgradeLevel);
+			player.SetUsePhysics(true);
+			character.CachedTransform.parent = CachedTransform;
+			character.InitCharacter();
+			SetMainCharacter(character);
+			isCharacterFallen = false;
+			IsCharacterOutOfScreen = false;
+			CheckPoint.ResetUserCharacter(player, this, player.CheckPointPosition);
+			Room.SetDead(Room.CurrentID, false);
+			SendCharacterEvent(CharacterEventType.None);
+			BaseNetworkConnection connection = Connection;
+			if (connection != null)
+			{
+				SingletonMonoBehaviour<MessageManager>.Instance.SendRespawnMessage(player.CheckPointPosition, connection);
+			}
+		}
+	}
+
+	private void SendCharacterEvent(CharacterEventType eventType)
+	{
+		BaseNetworkConnection connection = Connection;
+		if (connection != null)
+		{
+			SingletonMonoBehaviour<MessageManager>.Instance.SendCharacterEventMessage((int)eventType, connection);
 		}
 	}
 	#endregion

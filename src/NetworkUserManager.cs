@@ -66,7 +66,8 @@ public class NetworkUserManager : SingletonMonoBehaviour<NetworkUserManager>
 	{
 		if (IsUserHaveAccount)
 		{
-			RequestUserInfo(callback);
+			// a caller with a callback takes the answer itself; the others learn it from OnGetUserDataInfo
+			RequestUserInfo(callback, callback == null);
 		}
 		else if (callback != null)
 		{
@@ -184,42 +185,42 @@ public class NetworkUserManager : SingletonMonoBehaviour<NetworkUserManager>
 				{
 					CustomPlayerPrefs.SetString(KEY_GAMECENTER_ID, gameCenterId);
 				}
-				RequestUserInfo(callback);
+				RequestUserInfo(callback, true);
 			}
 			else
 			{
-				FinishUserInfo(false, callback);
+				FinishUserInfo(false, callback, true);
 			}
 		}, null);
 	}
 
-	private void RequestUserInfo(Action<bool> callback)
+	private void RequestUserInfo(Action<bool> callback, bool notify)
 	{
 		SendAuthorized(API_URI_CURRENT_USER, null, (response) =>
 		{
 			MultiplayerGameManager manager = MultiplayerGameManager.Instance;
 			if (!SetUser(response))
 			{
-				FinishUserInfo(false, callback);
+				FinishUserInfo(false, callback, notify);
 			}
 			else if (manager == null || manager.IsRecievedLeaguesValues)
 			{
-				FinishUserInfo(true, callback);
+				FinishUserInfo(true, callback, notify);
 			}
 			else
 			{
-				manager.GetLeaguesValues((result) => FinishUserInfo(result, callback));
+				manager.GetLeaguesValues((result) => FinishUserInfo(result, callback, notify));
 			}
 		}, true);
 	}
 
-	private void FinishUserInfo(bool result, Action<bool> callback)
+	private void FinishUserInfo(bool result, Action<bool> callback, bool notify)
 	{
 		if (callback != null)
 		{
 			callback(result);
 		}
-		if (OnGetUserDataInfo != null)
+		if (notify && OnGetUserDataInfo != null)
 		{
 			OnGetUserDataInfo(result);
 		}

@@ -138,6 +138,10 @@ namespace HappyRacingStart
 				{
 					Set(screen, "packItemPrefab", PackItem());
 				}
+				else if (screen is MultiplayerWifiScreen wifi)
+				{
+					SetUpWifiScreen(wifi);
+				}
 			});
 		}
 
