@@ -215,6 +215,82 @@ public class ShopAndNetworkTests
 		}
 	}
 
+	// Issue 13: in a WiFi race the host's level tells the other start its rider's movement and finish, and the room places it.
+	[Fact]
+	public void WifiRaceLevelSendsOwnMovementAndFinishToTheOtherStart()
+	{
+		Fresh();
+		foreach (string phase in new[] { "1", "2", "3" })
+		{
+			CustomPlayerPrefs.SetBool("Tutorial_Pass_Phase" + phase, true);
+		}
+		Scene.Build();
+		Commands commands = new Commands(TextWriter.Null);
+		commands.Run("frames 120");
+		MultiplayerGameManager manager = MultiplayerGameManager.Instance;
+		System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		Scene.Set(manager.NetworkServer, "socketPort", port);
+		manager.StartServer();
+		// the other start's end of the wire: a bare transport host connected to the room's host
+		ConnectionConfig config = new ConnectionConfig();
+		foreach (QosType qosType in Enum.GetValues(typeof(QosType)))
+		{
+			config.AddChannel(qosType);
+		}
+		int peer = NetworkTransport.AddHost(new HostTopology(config, 1), 0);
+		byte error;
+		NetworkTransport.Connect(peer, "127.0.0.1", port, 0, out error);
+		try
+		{
+			Assert.True(Pump(() => manager.NetworkServer.IsConnected));
+			manager.CurrentMultiplayerType = MultiplayerType.WiFi;
+			MultiplayerRoom room = manager.Room;
+			room.Initialize("multiplayer_1", 2, 0);
+			room.AddNewPlayer(0, "A");
+			room.AddNewPlayer(1, "B");
+			room.SetCharacter(0, CharacterID.Homeless);
+			room.SetCharacter(1, CharacterID.Homeless);
+			manager.NetworkServer.SendStartCreatingLevel();
+			commands.Run("frames 300");
+			room.SetLevelCreated(1, true);
+			commands.Run("frames 400");
+			commands.Run("down buttonMoveRight");
+			commands.Run("frames 60");
+			commands.Run("touch FinishPlatform Body");
+			commands.Run("frames 10");
+			Assert.True(room.GetUserInformation(0).isFinished);
+			Assert.Equal(1, room.GetUserInformation(0).place);
+			Assert.Equal(2, room.GetUserInformation(1).place);
+			List<short> received = new List<short>();
+			CharacterEventMessage finished = null;
+			byte[] buffer = new byte[65536];
+			int connection, channel, size;
+			Assert.True(Pump(() =>
+			{
+				while (NetworkTransport.ReceiveFromHost(peer, out connection, out channel, buffer, buffer.Length, out size, out error) == NetworkEventType.DataEvent)
+				{
+					short type;
+					int id;
+					NetworkMessageBase message = NetworkMessageBase.Unpack(buffer, size, 0, out type, out id);
+					received.Add(type);
+					finished = type == (short)Mode.CharacterEvent ? message.Read<CharacterEventMessage>() : finished;
+				}
+				return finished != null;
+			}));
+			Assert.Contains((short)Mode.MovementMessage, received);
+			Assert.Equal(0, finished.connectionId);
+			Assert.Equal((int)CharacterEventType.Finished, finished.eventType);
+		}
+		finally
+		{
+			manager.StopServer();
+			NetworkTransport.Shutdown();
+		}
+	}
+
 	[Fact]
 	public void GhostFileIsWrittenByTheRecorderAndReadBackAsAGhost()
 	{
