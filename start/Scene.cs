@@ -146,6 +146,10 @@ namespace HappyRacingStart
 				{
 					Set(screen, "quickRacePlayersList", Enumerable.Range(1, 4).Select(number => Child<GUIQuickRacePlayerInfo>(screen.transform, "player" + number)).ToList());
 				}
+				else if (screen is MultiplayerWifiScreen wifi)
+				{
+					SetUpWifiScreen(wifi);
+				}
 			});
 		}
 
