@@ -48,6 +48,16 @@ namespace HappyRacingStart
 				case "screen":
 					Screen();
 					break;
+				case "type":
+					TypeText(argument);
+					break;
+				case "background":
+				case "foreground":
+					EngineHost.ApplicationPause(words[0] == "background");
+					break;
+				case "move":
+					Move(argument);
+					break;
 				case "prefs":
 					foreach (KeyValuePair<string, object> pair in PlayerPrefs.Entries)
 					{
@@ -71,24 +81,46 @@ namespace HappyRacingStart
 
 		private void Press(string how, string name)
 		{
-			tk2dUIItem item = Buttons().FirstOrDefault(b => b.name == name);
+			// A tap reaches the button of that name nearest the middle of the GUI camera's view (the shop's card in view).
+			Vector3 view = GUIManager.GUICamera.transform.position;
+			tk2dUIItem item = Pick(Buttons().OrderBy(b => Vector2.Distance(b.transform.position, view)), name);
 			if (item == null)
 			{
 				output.WriteLine("no active button named " + name);
 				return;
 			}
-			if (how == "click")
+			if (!(how == "click" ? item.RaiseClick() : how == "down" ? item.RaiseDown() : item.RaiseUp()))
 			{
-				item.RaiseClick();
+				output.WriteLine(how + " " + name + " refused: GUI input is locked");
 			}
-			else if (how == "down")
+		}
+
+		// Text typed on the phone's keyboard into the focused text field: it replaces the field's text (nothing: empty).
+		private void TypeText(string text)
+		{
+			UITextInput input = UnityEngine.Object.FindObjectsOfType<UITextInput>().FirstOrDefault(field => (bool)Scene.Get(field, "isFocused"));
+			if (input == null)
 			{
-				item.RaiseDown();
+				output.WriteLine("no focused text input");
+				return;
 			}
-			else
+			input.Text = text;
+		}
+
+		// Carries an object (with what hangs under it) to a point "X Y" or to another named object, as the physics would.
+		private void Move(string argument)
+		{
+			string[] words = argument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			GameObject body = words.Length > 1 ? Find(words[0]) : null;
+			GameObject target = words.Length == 2 ? Find(words[1]) : null;
+			float x = 0f, y = 0f;
+			if (body == null || (target == null && !(words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))))
 			{
-				item.RaiseUp();
+				output.WriteLine("move needs an active object and a point X Y or another active object");
+				return;
 			}
+			body.transform.position = target != null ? target.transform.position : new Vector3(x, y, body.transform.position.z);
+			output.WriteLine(body.name + " at " + body.transform.position);
 		}
 
 		// Delivers the trigger and collision messages between two named objects, as the physics engine would.
@@ -97,23 +129,34 @@ namespace HappyRacingStart
 			string[] names = argument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			GameObject first = names.Length == 2 ? Find(names[0]) : null;
 			GameObject second = names.Length == 2 ? Find(names[1]) : null;
-			Collider2D a = first != null ? first.GetComponentInChildren<Collider2D>() : null;
-			Collider2D b = second != null ? second.GetComponentInChildren<Collider2D>() : null;
-			if (a == null || b == null)
+			Collider2D[] firstColliders = Colliders(first), secondColliders = Colliders(second);
+			if (firstColliders.Length == 0 || secondColliders.Length == 0)
 			{
 				output.WriteLine("touch needs two active objects with colliders");
 				return;
 			}
-			if (a.isTrigger || b.isTrigger)
+			foreach (Collider2D a in firstColliders)
 			{
-				Deliver(b, "OnTriggerEnter2D", a);
-				Deliver(a, "OnTriggerEnter2D", b);
+				foreach (Collider2D b in secondColliders)
+				{
+					if (a.isTrigger || b.isTrigger)
+					{
+						Deliver(b, "OnTriggerEnter2D", a);
+						Deliver(a, "OnTriggerEnter2D", b);
+					}
+					else
+					{
+						Deliver(b, "OnCollisionEnter2D", new Collision2D(a, b));
+						Deliver(a, "OnCollisionEnter2D", new Collision2D(b, a));
+					}
+				}
 			}
-			else
-			{
-				Deliver(b, "OnCollisionEnter2D", new Collision2D(a, b));
-				Deliver(a, "OnCollisionEnter2D", new Collision2D(b, a));
-			}
+		}
+
+		// An object's colliders: its own and its children's that move with its body (a blade on a saw, not a head on a body).
+		private static Collider2D[] Colliders(GameObject owner)
+		{
+			return owner == null ? new Collider2D[0] : owner.GetComponentsInChildren<Collider2D>().Where(c => c.attachedRigidbody == owner.GetComponentInParent<Rigidbody2D>()).ToArray();
 		}
 
 		private static void Deliver(Collider2D receiver, string message, object argument)
@@ -147,10 +190,10 @@ namespace HappyRacingStart
 			}
 		}
 
-		// Where buttons are looked for: the active popup first, then the active screen.
+		// Where buttons are looked for: the active popup first, then the active screen, then the proposal corner.
 		private static IEnumerable<Transform> Roots()
 		{
-			return new Component[] { GUIManager.ActivePopup, GUIManager.ActiveScreen }.Where(control => control != null && control.gameObject.activeInHierarchy).Select(control => control.transform);
+			return new Component[] { GUIManager.ActivePopup, GUIManager.ActiveScreen, GUIManager.ProposalScreen }.Where(control => control != null && control.gameObject.activeInHierarchy).Select(control => control.transform);
 		}
 
 		private static IEnumerable<tk2dUIItem> Buttons()
@@ -158,9 +201,23 @@ namespace HappyRacingStart
 			return Roots().SelectMany(root => root.GetComponentsInChildren<tk2dUIItem>());
 		}
 
+		// The scene's active object so named, the player's own rider first (see Pick).
 		private static GameObject Find(string name)
 		{
-			return EngineHost.SceneObjects.SelectMany(g => g.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+			Character player = LevelManager.Instance != null && LevelManager.Instance.CurrentLevel != null ? LevelManager.Instance.CurrentLevel.LevelCharacter : null;
+			return Pick(EngineHost.SceneObjects.SelectMany(g => g.GetComponentsInChildren<Transform>()).OrderBy(t => player == null || t.GetComponentInParent<Character>() != player), name)?.gameObject;
+		}
+
+		// NAME is the first of the candidates so named, NAME#N the Nth.
+		private static T Pick<T>(IEnumerable<T> candidates, string name) where T : Component
+		{
+			int hash = name.LastIndexOf('#'), number;
+			if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out number))
+			{
+				number = 1;
+				hash = name.Length;
+			}
+			return candidates.Where(c => c.name == name.Substring(0, hash)).Skip(number - 1).FirstOrDefault();
 		}
 	}
 }

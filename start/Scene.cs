@@ -108,7 +108,7 @@ namespace HappyRacingStart
 					Set(screens, "screensWithoutBackground", new List<ScreenType> { ScreenType.Game, ScreenType.Tutorial });
 					Set(screens, "screensWithoutBanner", new List<ScreenType>());
 					Set(screens, "screensWithComboCounter", new List<ScreenType> { ScreenType.Game });
-					Set(screens, "screensCreateWithLoad", new List<ScreenType>());
+					Set(screens, "screensCreateWithLoad", new List<ScreenType> { ScreenType.Game });
 				}));
 				Set(gui, "popupManager", Child<GUIPopupManager>(root, "Popups", popups => Set(popups, "popups", Enum.GetValues(typeof(PopupType)).Cast<PopupType>().Select(Popup).ToList())));
 				Set(gui, "backgroundScreen", Child<GUIBackgroundScreen>(root, "Background", background =>
@@ -117,7 +117,7 @@ namespace HappyRacingStart
 					Set(background, "curve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f)));
 				}));
 				Set(gui, "loadingScreen", Child<GUILoadingScreen>(root, "Loading"));
-				Set(gui, "proposalScreen", Child<GUIProposalScreen>(root, "Proposal"));
+				Set(gui, "proposalScreen", Child<GUIProposalScreen>(root, "Proposal", corner => Holder<tk2dUIItem>(corner, corner.transform, "buttonProposal", "labelOneLineProposal", "labelFirstLineProposal", "labelSecondLineProposal")));
 				Set(gui, "guiCharacters", CharacterIds().Select(id => Prefab<GUICharacter>("GUICharacter_" + id, character => Set(character, "characterID", id))).ToList());
 				Child<tk2dUIManager>(root, "UIManager");
 				Set(gui, "guiCamera", Child<tk2dCamera>(root, "GUICamera", camera => camera.CameraSettings.orthographicPixelsPerMeter = 1f));

@@ -64,12 +64,23 @@ namespace HappyRacingStart
 			return character;
 		}
 
-		// A ragdoll (Body, Head under it); with a vehicle body, the main one bound to it, else a loose one (CharacterObstacle).
+		// A ragdoll (Body; Head, Butt and arms under it, forearms under the arms, legs under the butt, shins under the legs); with a vehicle body, the main one bound to it, else a loose one (CharacterObstacle).
 		private static Ragdoll RagdollObject(Transform parent, CharacterRagdollType type, Rigidbody2D vehicleBody)
 		{
 			Ragdoll ragdoll = Node(parent, "Ragdoll", "Character", vehicleBody != null ? new Vector2(0f, 1.3f) : Vector2.zero).AddComponent<Ragdoll>();
 			CharacterPart body = Part(ragdoll.transform, "Body", Vector2.zero, CharacterPartType.Body, 0, 100f, vehicleBody, new Vector2(0.5f, 0.8f));
 			CharacterPart head = Part(body.transform, "Head", new Vector2(0f, 0.65f), CharacterPartType.Head, 1, 50f, body.Body, new Vector2(0.5f, 0.5f));
+			CharacterPart butt = Part(body.transform, "Butt", new Vector2(0f, -0.5f), CharacterPartType.Butt, 2, 40f, body.Body, new Vector2(0.45f, 0.3f));
+			List<CharacterPart> parts = new List<CharacterPart> { body, head, butt };
+			// Each limb of a side joined to the part above it: arm to body, forearm to arm, leg to butt, shin to leg.
+			foreach (string side in new[] { "Left", "Right" })
+			{
+				float x = side == "Left" ? -0.15f : 0.15f;
+				CharacterPart arm = Part(body.transform, "Arm" + side, new Vector2(x, 0.1f), CharacterPartType.Arm, parts.Count, 30f, body.Body, new Vector2(0.15f, 0.4f));
+				CharacterPart leg = Part(butt.transform, "Leg" + side, new Vector2(x, -0.3f), CharacterPartType.Leg, parts.Count + 1, 30f, butt.Body, new Vector2(0.18f, 0.45f));
+				parts.AddRange(new[] { arm, Part(arm.transform, "Forearm" + side, new Vector2(0f, -0.35f), CharacterPartType.Forearm, parts.Count + 2, 20f, arm.Body, new Vector2(0.12f, 0.35f)),
+					leg, Part(leg.transform, "Shin" + side, new Vector2(0f, -0.4f), CharacterPartType.Shin, parts.Count + 3, 20f, leg.Body, new Vector2(0.15f, 0.4f)) });
+			}
 			List<Joint2D> binding = vehicleBody != null ? new List<Joint2D> { body.GetComponent<HingeJoint2D>() } : new List<Joint2D>();
 			List<Ragdoll.VehicleNecessaryBindingJoints> necessary = new List<Ragdoll.VehicleNecessaryBindingJoints>();
 			if (vehicleBody != null)
@@ -79,7 +90,7 @@ namespace HappyRacingStart
 			Set(ragdoll, "ragdollType", vehicleBody != null ? RagdollType.MainCharacter : RagdollType.None);
 			Set(ragdoll, "mainRagdollType", type);
 			Set(ragdoll, "characterHealth", 150f);
-			Set(ragdoll, "partsList", new List<CharacterPart> { body, head });
+			Set(ragdoll, "partsList", parts);
 			Set(ragdoll, "vehicleBindingJoints", binding);
 			Set(ragdoll, "necessaryBindingJoints", necessary);
 			Set(ragdoll, "ground", (LayerMask)LayerMask.GetMask("Static", "Dynamic"));
@@ -143,7 +154,11 @@ namespace HappyRacingStart
 			Obstacle<MultiplayerPitGirls>("Obstacle");
 			Obstacle<BezierPlatform>("Static", o => Set(o, "platformCollider", o.gameObject.AddComponent<PolygonCollider2D>()));
 			Obstacle<Stone>("Dynamic", o => Body<CircleCollider2D>(o).radius = 0.5f);
-			Obstacle<SpikedStone>("Dynamic", o => Body<CircleCollider2D>(o).radius = 0.5f);
+			Obstacle<SpikedStone>("Dynamic", o =>
+			{
+				Body<CircleCollider2D>(o).radius = 0.5f;
+				Trigger<CircleCollider2D>(o).radius = 0.6f;
+			});
 			Obstacle<TriggerZone>("Trigger", o => Set(o, "zoneCollider", Trigger<BoxCollider2D>(o)));
 			Obstacle<Stater>("Trigger", o => Set(o, "zoneCollider", Trigger<BoxCollider2D>(o)));
 			Obstacle<Composer>("Obstacle");
@@ -161,7 +176,11 @@ namespace HappyRacingStart
 				Set(o, "groundMask", (LayerMask)GameLayers.ObstaclesCollideLayer);
 				Set(o, "characterMask", (LayerMask)GameLayers.CharacterStuffLayer);
 			});
-			Obstacle<CircularSaw>("Obstacle", o => Trigger<CircleCollider2D>(o));
+			Obstacle<CircularSaw>("Obstacle", o =>
+			{
+				Trigger<CircleCollider2D>(o);
+				Set(o, "sawObject", Node(o.transform, "sawObject", null, Vector2.zero).AddComponent<CircleCollider2D>().gameObject);
+			});
 			Obstacle<DovesObstacle>("Obstacle", o =>
 			{
 				Trigger<BoxCollider2D>(o);

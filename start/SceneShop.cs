@@ -1,5 +1,6 @@
 // The store and rewards: ShopManager's store item prefabs, the shop, proposal, reward, game center, tutorial and level managers' settings.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 namespace HappyRacingStart
@@ -62,6 +63,29 @@ namespace HappyRacingStart
 		public static void SetUpShopScreen(ShopScreen screen)
 		{
 			Set(screen, "shopItemsDescription", Resources.Load<TextAsset>("ShopItemsDescription"));
+			Set(screen, "scrollView", Child<ScrollView>(screen.transform, "scrollView", view => Set(view, "itemStep", 300f)));
+			Set(screen, "templateCard", Prefab<GUIShopCard>("templateCard", card =>
+			{
+				card.gameObject.AddComponent<GUILayoutCell>();
+				Transform root = Holder<GUILayouter>(card, card.transform, "internalRootLayouter");
+				Holder<GUILayouter>(card, root, "characterLayouter", "buttonBuyOnlyReal", "buttonBuyReal", "buttonBuyCoins", "buttonChoose", "buttonCurrent", "buttonSpecialDaily", "buttonSpecialVideo", "buttonFree",
+					"labelPriceCoins", "labelButtonSpecialDaily", "videoWatchedLabel");
+				Holder<GUILayouter>(card, Holder<GUILayouter>(card, root, "offerLayouter", "buttonOffer", "buttonDisableOffer", "additionalButtonOffer", "labelDescriptionOffer", "labelButtonOffer"), "bannerBlockLayouter", "blockBannerCoinsLabel");
+				Holder<GUILayouter>(card, root, "rateLayouter", "buttonRate", "additionalButtonRate");
+				Holder<GUILayouter>(card, root, "secretCharacterLayouter", "secretCharacterLevelsPassedCountLabel");
+			}));
+		}
+
+		// The owner's serialized object of that name (a card's layouter, the proposal corner's button), holding the named
+		// serialized buttons and labels of the owner, so they show and hide with it.
+		private static Transform Holder<T>(Component owner, Transform parent, string name, params string[] fields) where T : Component
+		{
+			Transform holder = Child<T>(parent, name, component => Set(owner, name, component)).transform;
+			foreach (string field in fields)
+			{
+				Set(owner, field, Placeholder(owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, field, holder, 5));
+			}
+			return holder;
 		}
 
 		public static void SetUpProposals(ProposalManager proposals)
