@@ -81,12 +81,14 @@ namespace HappyRacingStart
 
 		private void Press(string how, string name)
 		{
-			// A tap reaches the button of that name nearest the middle of the GUI camera's view (the shop's card in view).
+			// A tap reaches a button on the screen (within the GUI camera's view), of that name the one nearest its middle.
 			Vector3 view = GUIManager.GUICamera.transform.position;
-			tk2dUIItem item = Pick(Buttons().OrderBy(b => Vector2.Distance(b.transform.position, view)), name);
+			Rect extents = GUIManager.GUICamera.ScreenExtents;
+			tk2dUIItem item = Pick(Buttons().Where(b => Mathf.Abs(b.transform.position.x - view.x) <= extents.width / 2f && Mathf.Abs(b.transform.position.y - view.y) <= extents.height / 2f)
+				.OrderBy(b => Vector2.Distance(b.transform.position, view)), name);
 			if (item == null)
 			{
-				output.WriteLine("no active button named " + name);
+				output.WriteLine("no active button named " + name + " in view");
 				return;
 			}
 			if (!(how == "click" ? item.RaiseClick() : how == "down" ? item.RaiseDown() : item.RaiseUp()))

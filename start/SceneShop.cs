@@ -63,7 +63,7 @@ namespace HappyRacingStart
 		public static void SetUpShopScreen(ShopScreen screen)
 		{
 			Set(screen, "shopItemsDescription", Resources.Load<TextAsset>("ShopItemsDescription"));
-			Set(screen, "scrollView", Child<ScrollView>(screen.transform, "scrollView", view => Set(view, "itemStep", 300f)));
+			Set(screen, "scrollView", Child<ScrollView>(screen.transform, "scrollView", view => Set(view, "itemStep", 1200f)));
 			Set(screen, "templateCard", Prefab<GUIShopCard>("templateCard", card =>
 			{
 				card.gameObject.AddComponent<GUILayoutCell>();

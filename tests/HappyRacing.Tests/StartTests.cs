@@ -1,9 +1,22 @@
+using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using HappyRacingStart;
+using UnityEngine;
 using Xunit;
 
 public class StartTests
 {
+	private readonly StringWriter output = new StringWriter();
+	private readonly Commands commands;
+
+	public StartTests()
+	{
+		commands = new Commands(output);
+	}
+
 	[Fact]
 	public void FramesThenPrefsPrintsSavedPrefs()
 	{
@@ -14,5 +27,168 @@ public class StartTests
 		commands.Run("frames 10");
 		commands.Run("prefs");
 		Assert.Contains("Control_Type = 1", output.ToString());
+	}
+
+	// Issue 12, point 1: the saw's blade cuts, the spiked stone's spikes pierce.
+	[Fact]
+	public void SawBladeAndSpikedStoneHaveTheCollidersTheirCodeExpects()
+	{
+		Boot();
+		Ragdoll rider = Play("level_1_1").MainRagdoll;
+		Run("touch CircularSaw Head", "touch SpikedStone ArmLeft");
+		Assert.True(Part(rider, "Head").IsDestroyed);
+		Assert.True(Part(rider, "ArmLeft").IsDestroyed);
+	}
+
+	// Point 2: every part, each joined to the part above it; a torn-off arm takes its forearm along.
+	[Fact]
+	public void RiderHasEveryPartJoinedToItsParentAndLosesALimbWithWhatHangsOnIt()
+	{
+		Boot();
+		Ragdoll rider = Play("level_1_1").MainRagdoll;
+		Assert.Equal(7, rider.CachedPartsList.Select(p => p.PartType).Distinct().Count());
+		Assert.All(rider.CachedPartsList.Where(p => p != rider.Body), p => Assert.Equal(p.transform.parent.GetComponent<CharacterPart>().Body, Assert.Single(p.CachedNecessaryJoints).connectedBody));
+		CharacterPart arm = Part(rider, "ArmLeft"), forearm = Part(rider, "ForearmLeft");
+		arm.ApplyDamage(Damage.Create(100f, Damage.DamageType.Cut, Vector2.zero, Vector2.up));
+		Run("frames 5");
+		Assert.DoesNotContain(arm, rider.CachedPartsList);
+		Assert.DoesNotContain(forearm, rider.CachedPartsList);
+		Assert.Contains(Part(rider, "ArmRight"), rider.CachedPartsList);
+	}
+
+	// Point 5: the Game screen stays loaded while paused, so the race goes on after Resume.
+	[Fact]
+	public void ResumeAfterPauseGoesOnWithTheRace()
+	{
+		Boot();
+		Play("level_1_1");
+		Run("frames 60", "click buttonPause", "frames 60", "click buttonResume", "frames 120");
+		Level level = LevelManager.Instance.CurrentLevel;
+		float result = level.LevelResult;
+		Run("frames 60");
+		Assert.Equal(ScreenType.Game, GUIManager.ActiveScreen.Type);
+		Assert.False(GameManager.Instance.IsGamePaused);
+		Assert.Equal(result + 1f, level.LevelResult, 1);
+	}
+
+	// Point 6: a locked secret card shows no buttons; a click buys on the card in view (Daddy, left of the tutorial's Mim).
+	[Fact]
+	public void ShopCardButtonsSitUnderTheirLayoutersAndAClickReachesTheCardInView()
+	{
+		Boot(",\"Coins\":\"5000\"");
+		Run("click buttonBackground", "frames 30", "click buttonChallenge", "frames 120");
+		GUIShopCard secret = UnityEngine.Object.FindObjectsOfType<GUIShopCard>().Single(c => ((GUILayouter)Scene.Get(c, "secretCharacterLayouter")).gameObject.activeSelf);
+		Assert.Empty(secret.GetComponentsInChildren<tk2dUIItem>());
+		Run("click buttonPrevious", "frames 30", "click buttonBuyCoins", "frames 120");
+		Assert.True(ShopManager.Instance.StoreItemsCharacters.Find(c => c.CharacterID == CharacterID.Daddy).CanChoose);
+		Assert.Equal(4000, StatisticsManager.Instance.Coins);
+	}
+
+	// Point 7: the proposal corner's button is reached; a click refused by the input lock is reported.
+	[Fact]
+	public void ClickReachesTheProposalCornerAndSaysWhenInputIsLocked()
+	{
+		Boot();
+		Run("click buttonBackground", "frames 30");
+		GUIManager.InputDisable(this);
+		Run("click buttonProposal");
+		Assert.Contains("click buttonProposal refused: GUI input is locked", output.ToString());
+		GUIManager.InputEnable(this);
+		Run("click buttonProposal", "frames 120");
+		Assert.Equal(ScreenType.DailyGift, GUIManager.ActiveScreen.Type);
+	}
+
+	// Point 7: NAME#N names the second trigger; the finish takes the player's rider, not the CharacterObstacle's ragdoll.
+	[Fact]
+	public void TouchNamesWhichObjectAndPrefersThePlayersRider()
+	{
+		Boot(",\"Level_Open_Status_level_1_2\":\"1\"");
+		Play("level_1_2");
+		TutorialTrigger[] triggers = LevelManager.Instance.CurrentLevel.LevelObjects.OfType<TutorialTrigger>().ToArray();
+		Run("touch TutorialTrigger#2 VehicleBody");
+		Assert.False((bool)Scene.Get(triggers[0], "triggered"));
+		Assert.True((bool)Scene.Get(triggers[1], "triggered"));
+		Run("touch FinishPlatform Body", "frames 600");
+		Assert.True(LevelManager.Instance.IsLevelFinished);
+	}
+
+	// Point 8: the rider carried onto a mine is blown apart; the app going to the background pauses the race.
+	[Fact]
+	public void MoveCarriesTheRiderIntoAMinesBlastAndBackgroundPausesTheRace()
+	{
+		Boot();
+		Ragdoll rider = Play("level_1_1").MainRagdoll;
+		Run("move Body LandMine", "touch LandMine Body", "frames 60");
+		Assert.True(Part(rider, "Head").IsDestroyed);
+		Run("background", "frames 60", "foreground");
+		Assert.Equal(ScreenType.Pause, GUIManager.ActiveScreen.Type);
+	}
+
+	// Point 8: a new nickname typed into the nickname popup reaches the server.
+	[Fact]
+	public void TypedNicknameIsSentToTheServer()
+	{
+		GameServer.Server server = GameServer.Server.Start(0);
+		Environment.SetEnvironmentVariable("HAPPYRACING_SERVER", server.Url);
+		try
+		{
+			Boot();
+			Run("click buttonBackground", "frames 30", "click buttonOnlineRace");
+			Assert.True(Pump(() => GUIManager.ActivePopup != null && GUIManager.ActivePopup.TypePopup == PopupType.EnterNickname && tk2dUIManager.Instance.InputEnabled));
+			Run("type Racer_42", "click buttonOk");
+			Assert.True(Pump(() => NetworkUserManager.Instance.CurrentUserNickname == "Racer_42"));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HAPPYRACING_SERVER", null);
+			server.Stop();
+		}
+	}
+
+	private void Run(params string[] lines)
+	{
+		foreach (string line in lines)
+		{
+			commands.Run(line);
+		}
+	}
+
+	// A fresh data folder with the tutorial passed, three levels won and the given extra prefs.
+	private void Boot(string prefs = "")
+	{
+		EngineHost.Reset();
+		CustomPlayerPrefs.Save();
+		string data = Path.Combine(Path.GetTempPath(), "hr-start-" + Guid.NewGuid());
+		Directory.CreateDirectory(data);
+		File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"Tutorial_Pass_Phase1\":\"1\",\"Tutorial_Pass_Phase2\":\"1\",\"Tutorial_Pass_Phase3\":\"1\",\"Levels_Pass\":\"3\"" + prefs + "}");
+		Environment.SetEnvironmentVariable("HAPPYRACING_DATA", data);
+		Scene.Build();
+		Run("frames 120");
+	}
+
+	// Starts the level as its button does, closes the offer popup and gives gas.
+	private Character Play(string levelID)
+	{
+		LevelManager.Instance.CurrentLevelID = levelID;
+		GameManager.Instance.StartGame();
+		Run("frames 300", "click buttonClose", "frames 30", "down buttonMoveRight", "frames 1");
+		return LevelManager.Instance.CurrentLevel.LevelCharacter;
+	}
+
+	private static CharacterPart Part(Ragdoll rider, string name)
+	{
+		return rider.GetComponentsInChildren<CharacterPart>().Single(p => p.name == name);
+	}
+
+	// Runs frames with a short real sleep until done (the server answers in real time), for at most five seconds.
+	private static bool Pump(Func<bool> done)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done() && watch.ElapsedMilliseconds < 5000)
+		{
+			EngineHost.Frame();
+			Thread.Sleep(1);
+		}
+		return done();
 	}
 }
