@@ -63,6 +63,8 @@ namespace HappyRacingStart
 		public static void SetUpShopScreen(ShopScreen screen)
 		{
 			Set(screen, "shopItemsDescription", Resources.Load<TextAsset>("ShopItemsDescription"));
+			// The cards a screen apart, so the one in view fills the screen; each card's buttons and labels under the layouters
+			// that GUIShopCard shows and hides.
 			Set(screen, "scrollView", Child<ScrollView>(screen.transform, "scrollView", view => Set(view, "itemStep", 1200f)));
 			Set(screen, "templateCard", Prefab<GUIShopCard>("templateCard", card =>
 			{
