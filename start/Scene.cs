@@ -150,6 +150,10 @@ namespace HappyRacingStart
 				{
 					SetUpWifiScreen(wifi);
 				}
+				else if (screen is ResultScreenNew)
+				{
+					SetUpResultScreen((GUIScreen)screen);
+				}
 			});
 		}
 
@@ -189,6 +193,16 @@ namespace HappyRacingStart
 				Set(item, "buttonLockLevelPack", Child<tk2dUIItem>(lockAnimation.transform, "buttonLockLevelPack"));
 				Set(item, "cellsLevels", Enumerable.Range(1, 8).Select(number => Child<GUILevel>(item.transform, "Level" + number, level => Set(level, "button", Child<tk2dUIItem>(level.transform, "buttonLevel" + number)))).ToArray());
 			});
+		}
+
+		// The result's buttons under resultLayouter, the chest's under chestLayouter: the screen swaps the two.
+		private static void SetUpResultScreen(GUIScreen screen)
+		{
+			Transform result = Holder<GUILayouter>(screen, screen.transform, "resultLayouter", "buttonGetProposal", "buttonRateUs");
+			Holder<GUIControl>(screen, result, "buttonControl", "buttonRestart", "buttonNext", "buttonOnlyNext");
+			Transform chest = Holder<GUILayouter>(screen, screen.transform, "chestLayouter");
+			Holder<GUIControl>(screen, chest, "getProposalButtonControl", "buttonGetProposalOnChest", "buttonRateUsOnChest");
+			Holder<GUIControl>(screen, chest, "buttonCloseProposalControl", "buttonCloseProposal");
 		}
 
 		private static IEnumerable<string> CharacterIds()
