@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using HappyRacingStart;
 using UnityEngine;
 using Xunit;
@@ -27,18 +25,6 @@ public class QuickRaceAndLoginTests
 		return server;
 	}
 
-	// Runs frames with a short real sleep until done, for at most ten seconds.
-	private static bool Pump(Func<bool> done)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done() && watch.ElapsedMilliseconds < 10000)
-		{
-			EngineHost.Frame();
-			Thread.Sleep(1);
-		}
-		return done();
-	}
-
 	[Fact]
 	public void QuickRaceAgainstAGhostRunsToItsResultAndUploadsTheOwnGhost()
 	{
@@ -57,17 +43,17 @@ public class QuickRaceAndLoginTests
 			}
 			bool? signedIn = null;
 			NetworkUserManager.Instance.TryAutologinUserWithGamecenter(result => signedIn = result);
-			Assert.True(Pump(() => signedIn == true));
+			Assert.True(ShopAndNetworkTests.Pump(() => signedIn == true, 10000));
 
 			GUIManager.ShowNextScreen(ScreenType.VersusScreen);
 			MultiplayerRoom room = MultiplayerGameManager.Instance.Room;
-			Assert.True(Pump(() => LevelManager.Instance.CurrentLevel is MultiplayerLevel level && level.IsActiveLevel));
+			Assert.True(ShopAndNetworkTests.Pump(() => LevelManager.Instance.CurrentLevel is MultiplayerLevel level && level.IsActiveLevel, 10000));
 			Assert.Equal(2, room.MaxPlayersCount);
 			Assert.Equal("Ghost", room.GetUserInformation(1).userName);
 			Commands.Frames(60);
 			commands.Run("touch FinishPlatform Body");
 			GameServer.ServerData.User user = server.Data.Users.Single(u => u.Id != "ghost");
-			Assert.True(Pump(() => GUIManager.ActiveScreen.Type == ScreenType.ResultMultiplayer && server.Data.Tracks.Count == 2 && user.Rating != 0));
+			Assert.True(ShopAndNetworkTests.Pump(() => GUIManager.ActiveScreen.Type == ScreenType.ResultMultiplayer && server.Data.Tracks.Count == 2 && user.Rating != 0, 10000));
 			Assert.Equal(2, room.GetUserInformation(room.CurrentID).place);
 			Assert.Equal(server.Data.RewardPoints[1], user.Rating);
 			Assert.Equal("multiplayer_1", server.Data.Tracks[1].Level);
@@ -89,9 +75,9 @@ public class QuickRaceAndLoginTests
 			commands.Run("click buttonBackground");
 			Commands.Frames(30);
 			commands.Run("click buttonOnlineRace");
-			Assert.True(Pump(() => GUIManager.ActivePopup != null && GUIManager.ActivePopup.TypePopup == PopupType.Login && GUIManager.IsInputEnabled));
+			Assert.True(ShopAndNetworkTests.Pump(() => GUIManager.ActivePopup != null && GUIManager.ActivePopup.TypePopup == PopupType.Login && GUIManager.IsInputEnabled, 10000));
 			commands.Run("click buttonDeviceLogin");
-			Assert.True(Pump(() => GUIManager.ActiveScreen.Type == ScreenType.Shop));
+			Assert.True(ShopAndNetworkTests.Pump(() => GUIManager.ActiveScreen.Type == ScreenType.Shop, 10000));
 			Assert.NotNull(NetworkUserManager.Instance.CurrentNetworkUser);
 			Assert.NotEqual("refused", CustomPlayerPrefs.GetString("network_user_token_access"));
 		}

@@ -31,11 +31,11 @@ public class ShopAndNetworkTests
 		return ShopManager.Instance.StoreItemsCharacters.Find(c => c.CharacterID == id);
 	}
 
-	// Runs frames with a short real sleep until done, for at most five seconds.
-	private static bool Pump(Func<bool> done)
+	// Runs frames with a short real sleep until done (the server answers in real time), for at most five seconds or as given.
+	internal static bool Pump(Func<bool> done, int milliseconds = 5000)
 	{
 		Stopwatch watch = Stopwatch.StartNew();
-		while (!done() && watch.ElapsedMilliseconds < 5000)
+		while (!done() && watch.ElapsedMilliseconds < milliseconds)
 		{
 			EngineHost.Frame();
 			Thread.Sleep(1);

@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using HappyRacingStart;
 using UnityEngine;
 using Xunit;
@@ -134,9 +132,9 @@ public class StartTests
 		{
 			Boot();
 			Run("click buttonBackground", "frames 30", "click buttonOnlineRace");
-			Assert.True(Pump(() => GUIManager.ActivePopup != null && GUIManager.ActivePopup.TypePopup == PopupType.EnterNickname && tk2dUIManager.Instance.InputEnabled));
+			Assert.True(ShopAndNetworkTests.Pump(() => GUIManager.ActivePopup != null && GUIManager.ActivePopup.TypePopup == PopupType.EnterNickname && tk2dUIManager.Instance.InputEnabled));
 			Run("type Racer_42", "click buttonOk");
-			Assert.True(Pump(() => NetworkUserManager.Instance.CurrentUserNickname == "Racer_42"));
+			Assert.True(ShopAndNetworkTests.Pump(() => NetworkUserManager.Instance.CurrentUserNickname == "Racer_42"));
 		}
 		finally
 		{
@@ -178,17 +176,5 @@ public class StartTests
 	private static CharacterPart Part(Ragdoll rider, string name)
 	{
 		return rider.GetComponentsInChildren<CharacterPart>().Single(p => p.name == name);
-	}
-
-	// Runs frames with a short real sleep until done (the server answers in real time), for at most five seconds.
-	private static bool Pump(Func<bool> done)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done() && watch.ElapsedMilliseconds < 5000)
-		{
-			EngineHost.Frame();
-			Thread.Sleep(1);
-		}
-		return done();
 	}
 }
