@@ -53,4 +53,19 @@ public class SkeletonTests
 		Assert.False(AudioManager.Instance.IsSoundsEnabled);
 		Assert.False(AudioManager.Instance.IsMusicEnabled);
 	}
+
+	[Fact]
+	public void ResultNextSwapsToTheChestWhoseCloseLeadsToTheNextLevel()
+	{
+		Boot(true);
+		LevelManager.Instance.CurrentLevelID = "level_1_1";
+		GameManager.Instance.StartGame();
+		Run("frames 300", "click buttonClose", "frames 30", "down buttonMoveRight", "frames 600", "touch FinishPlatform Body", "frames 900", "click buttonLater", "frames 60", "click buttonNext", "frames 600");
+		StringWriter output = new StringWriter();
+		new Commands(output).Run("screen");
+		Assert.DoesNotContain("button buttonNext", output.ToString());
+		Run("click buttonCloseProposal", "frames 600");
+		Assert.Equal("level_1_2", LevelManager.Instance.CurrentLevelID);
+		Assert.Equal(ScreenType.Game, GUIManager.ActiveScreen.Type);
+	}
 }
