@@ -160,7 +160,17 @@ namespace HappyRacingStart
 		private static GUIPopup Popup(PopupType type)
 		{
 			Type component;
-			return (GUIPopup)Prefab(popupClasses.TryGetValue(type, out component) ? component : typeof(GUIPopup), type + "Popup", popup => Set(popup, "typePopup", type));
+			return (GUIPopup)Prefab(popupClasses.TryGetValue(type, out component) ? component : typeof(GUIPopup), type + "Popup", popup =>
+			{
+				Set(popup, "typePopup", type);
+				if (popup is TryPopup)
+				{
+					// each offer's button under the layouter that TryPopup shows for it
+					Holder<GUILayouter>(popup, popup.transform, "layouterBuyMoneyFreeTry", "buttonFree");
+					Holder<GUILayouter>(popup, popup.transform, "layouterBuyVideo", "buttonVideo");
+					Holder<GUILayouter>(popup, popup.transform, "layouterChoose", "buttonChoose");
+				}
+			});
 		}
 
 		// The nearest concrete kind of an abstract component type (tk2dBaseSprite: tk2dSprite), as a scene would hold.
