@@ -108,12 +108,12 @@ public class MultiplayerLevel : CompanyLevel
 	#region Players events
 	private void Player_OnFinished(MultiplayerPlayerBase player)
 	{
-		SingletonMonoBehaviour<MultiplayerGameManager>.Instance.Room.SetFinished(player.ConnectionID, true);
+		Room.SetFinished(player.ConnectionID, true);
 	}
 
 	private void Player_OnDead(MultiplayerPlayerBase player)
 	{
-		SingletonMonoBehaviour<MultiplayerGameManager>.Instance.Room.SetDead(player.ConnectionID, true);
+		Room.SetDead(player.ConnectionID, true);
 	}
 	#endregion
 

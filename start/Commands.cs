@@ -158,7 +158,8 @@ namespace HappyRacingStart
 		// An object's colliders: its own and its children's that move with its body (a blade on a saw, not a head on a body).
 		private static Collider2D[] Colliders(GameObject owner)
 		{
-			return owner == null ? new Collider2D[0] : owner.GetComponentsInChildren<Collider2D>().Where(c => c.attachedRigidbody == owner.GetComponentInParent<Rigidbody2D>()).ToArray();
+			Rigidbody2D body = owner != null ? owner.GetComponentInParent<Rigidbody2D>() : null;
+			return owner == null ? new Collider2D[0] : owner.GetComponentsInChildren<Collider2D>().Where(c => c.attachedRigidbody == body).ToArray();
 		}
 
 		private static void Deliver(Collider2D receiver, string message, object argument)
