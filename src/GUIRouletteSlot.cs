@@ -8,10 +8,10 @@ public class GUIRouletteSlot : MonoBehaviour
 	[SerializeField] private tk2dBaseSprite icon;
 	[SerializeField] private tk2dTextMesh label;
 	[SerializeField] private GUIControl labelControl;
-	[SerializeField] private string[] coinsSpriteNames = new string[4];
-	[SerializeField] private string characterSpriteName;
-	[SerializeField] private string upgradeSpriteName;
-	[SerializeField] private string incognitoSpriteName;
+	[SerializeField] [SpriteName("icon")] private string[] coinsSpriteNames = new string[4];
+	[SerializeField] [SpriteName("icon")] private string characterSpriteName;
+	[SerializeField] [SpriteName("icon")] private string upgradeSpriteName;
+	[SerializeField] [SpriteName("icon")] private string incognitoSpriteName;
 
 	private RouletteReward reward;
 	#endregion

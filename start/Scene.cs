@@ -320,7 +320,7 @@ namespace HappyRacingStart
 		}
 
 		// Unity's serializer never leaves a serialized list, array, string or plain [Serializable] class of a script null:
-		// each gets its empty value (a Spine or sprite name its field's name), nested classes too.
+		// each gets its empty value (a Spine or sprite name its field's name, a list of sprite names numbered), nested classes too.
 		public static void SerializedDefaults(GameObject root)
 		{
 			foreach (Component component in root.GetComponentsInChildren<Component>(true))
@@ -338,6 +338,13 @@ namespace HappyRacingStart
 				if (value == null && type == typeof(string))
 				{
 					field.SetValue(target, field.IsDefined(typeof(Spine.Unity.SpineAnimationAttribute), false) || field.IsDefined(typeof(Spine.Unity.SpineEventAttribute), false) || field.IsDefined(typeof(SpriteNameAttribute), false) ? field.Name : string.Empty);
+				}
+				else if (value is string[] names && field.IsDefined(typeof(SpriteNameAttribute), false))
+				{
+					for (int i = 0; i < names.Length; i++)
+					{
+						names[i] = names[i] ?? field.Name + i;
+					}
 				}
 				else if (value == null && type.IsArray)
 				{

@@ -1,5 +1,5 @@
 // The skeletons' part of the scene: the data their art gives them (each event keyed in the animation the code waits for it in,
-// the Settings screen's two tumblers on one tumbler art), and the GUI's skeletons running in unscaled time as the GUI does.
+// the roulette's in its `spin`; the Settings screen's two tumblers on one tumbler art), and the GUI's skeletons running in unscaled time as the GUI does.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -38,7 +38,12 @@ namespace HappyRacingStart
 				{
 					skeleton = (SkeletonAnimation)Get(component, field.GetCustomAttribute<SpineAnimationAttribute>().dataField);
 					string[] events = spineAnimationEvents[field.Name];
-					animations[(string)field.GetValue(component)] = new JObject { ["events"] = new JArray(events.Select((name, i) => new JObject { ["time"] = (i + 1f) / events.Length, ["name"] = (string)Get(component, name) })) };
+					animations[(string)field.GetValue(component)] = Keyed(events.Select(name => (string)Get(component, name)).ToArray());
+				}
+				if (component is RoulettePopup)
+				{
+					skeleton = (SkeletonAnimation)Get(component, "rouletteAnimation");
+					animations["spin"] = Keyed("Switch_Sound", "Fade_Start", "Effects_Start", "Item_Switch", "Spin_End");
 				}
 				if (skeleton != null && skeleton.skeletonDataAsset != null && skeleton.skeletonDataAsset.skeletonJSON == null)
 				{
@@ -50,6 +55,12 @@ namespace HappyRacingStart
 			{
 				UnscaledSkeletons(prefab, new HashSet<GameObject>());
 			}
+		}
+
+		// An animation's events, keyed in their order over its one second.
+		private static JObject Keyed(params string[] events)
+		{
+			return new JObject { ["events"] = new JArray(events.Select((name, i) => new JObject { ["time"] = (i + 1f) / events.Length, ["name"] = name })) };
 		}
 
 		// Every skeleton the GUI holds, in its objects and the templates and prefabs they refer to, goes on while the game is paused.

@@ -4,7 +4,8 @@ using HappyRacingStart;
 using UnityEngine;
 using Xunit;
 
-// Issue 12, points 3 and 4: the GUI's skeletons go on while the game is paused, and raise each event in its own animation.
+// Issue 12, points 3 and 4: the GUI's skeletons go on while the game is paused, and raise each event in its own animation;
+// issue 19: the roulette's spin raises its events too.
 public class SkeletonTests
 {
 	private readonly Commands commands = new Commands(TextWriter.Null);
@@ -44,12 +45,24 @@ public class SkeletonTests
 	}
 
 	[Fact]
-	public void TutorialFreeChestOpensTheRouletteAndTheSettingsTumblersGiveInputBack()
+	public void TutorialFreeChestSpinsTheRouletteWhichPaysTheWonCoinsAndClosesToTheMenu()
 	{
 		Boot(false);
-		Run("down buttonRight", "frames 60", "touch FinishPlatform Body", "frames 600", "click buttonOpenFreeChest", "frames 600");
+		Run("down buttonRight", "frames 60", "touch FinishPlatform Body", "frames 600", "click buttonOpenFreeChest", "frames 200");
 		Assert.Equal(PopupType.Roulette, GUIManager.ActivePopup.TypePopup);
-		Run("click buttonClose", "frames 600", "click buttonClose", "frames 60", "click buttonSettings", "frames 120", "click buttonSound", "frames 120", "click buttonMusic", "frames 120");
+		int coins = StatisticsManager.Instance.Coins;
+		int won = RouletteManager.Instance.CurrentRewards[RouletteManager.SLOTS_COUNT - 1].coins;
+		Assert.True(won > 0);
+		Run("frames 600");
+		Assert.Equal(coins + won, StatisticsManager.Instance.Coins);
+		Assert.Equal(ScreenType.Main, GUIManager.ActiveScreen.Type);
+	}
+
+	[Fact]
+	public void SettingsTumblersGiveInputBack()
+	{
+		Boot(true);
+		Run("click buttonSettings", "frames 120", "click buttonSound", "frames 120", "click buttonMusic", "frames 120");
 		Assert.False(AudioManager.Instance.IsSoundsEnabled);
 		Assert.False(AudioManager.Instance.IsMusicEnabled);
 	}
