@@ -149,6 +149,10 @@ public class NetworkUserManager : SingletonMonoBehaviour<NetworkUserManager>
 		SendAuthorized(API_URI_NICKNAME, new Dictionary<string, string> { { "nickname", nickname } }, (response) =>
 		{
 			bool result = SetUser(response);
+			if (!result)
+			{
+				GUIManager.ShowMessagePopup(MessagePopup.MessageType.SomethingWentWrong);
+			}
 			if (callback != null)
 			{
 				callback(result);

@@ -9,6 +9,7 @@ public class BootTests
 	private static void Boot(bool tutorialPassed)
 	{
 		EngineHost.Reset();
+		CustomPlayerPrefs.Save();
 		string data = Path.Combine(Path.GetTempPath(), "hr-boot-" + Guid.NewGuid());
 		Directory.CreateDirectory(data);
 		if (tutorialPassed)

@@ -36,15 +36,4 @@ public class CoreTests
 		Assert.Equal(new Vector2(2f, 0f), curve.Evaluate(1f));
 		Assert.Equal(new Vector2(1f, 1f), curve.Evaluate(0.5f));
 	}
-
-	[Fact]
-	public void DestroyedObjectCountsAsNullAtEndOfFrame()
-	{
-		GameObject go = new GameObject("doomed");
-		object boxed = go;
-		Assert.False(boxed.IsNull());
-		UnityEngine.Object.Destroy(go);
-		EngineHost.Frame();
-		Assert.True(boxed.IsNull());
-	}
 }

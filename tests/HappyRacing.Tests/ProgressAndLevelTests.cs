@@ -124,6 +124,7 @@ public class ProgressAndLevelTests
 	private string Boot(string data = null)
 	{
 		EngineHost.Reset();
+		CustomPlayerPrefs.Save();
 		data = data ?? Path.Combine(Path.GetTempPath(), "hr-" + Guid.NewGuid());
 		Environment.SetEnvironmentVariable("HAPPYRACING_DATA", data);
 		foreach (string phase in new[] { "1", "2", "3" })

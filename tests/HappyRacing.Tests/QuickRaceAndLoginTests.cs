@@ -31,7 +31,7 @@ public class QuickRaceAndLoginTests
 		GameServer.Server server = Boot(string.Empty);
 		try
 		{
-			// another player's finished ghost of the level, on the server
+			// another player's finished ghost of each level, on the server
 			Character racer = CharacterManager.Instance.CreateCharacter(CharacterID.Hipster);
 			Recorder.Instance.StartRecord(racer, "multiplayer_1");
 			Recorder.Instance.StopRecord(true);
@@ -39,7 +39,10 @@ public class QuickRaceAndLoginTests
 			lock (server.Data)
 			{
 				server.Data.Users.Add(new GameServer.ServerData.User { Id = "ghost", Nickname = "Ghost", CountryCode = "DE" });
-				server.Data.Tracks.Add(new GameServer.ServerData.Track { Id = "t1", Owner = "ghost", Level = "multiplayer_1", Character = CharacterID.Hipster, Time = 1000, File = Recorder.Instance.RecordData });
+				foreach (string level in new[] { "multiplayer_1", "multiplayer_2" })
+				{
+					server.Data.Tracks.Add(new GameServer.ServerData.Track { Id = level, Owner = "ghost", Level = level, Character = CharacterID.Hipster, Time = 1000, File = Recorder.Instance.RecordData });
+				}
 			}
 			bool? signedIn = null;
 			NetworkUserManager.Instance.TryAutologinUserWithGamecenter(result => signedIn = result);
@@ -53,17 +56,64 @@ public class QuickRaceAndLoginTests
 			Commands.Frames(60);
 			commands.Run("touch FinishPlatform Body");
 			GameServer.ServerData.User user = server.Data.Users.Single(u => u.Id != "ghost");
-			Assert.True(ShopAndNetworkTests.Pump(() => GUIManager.ActiveScreen.Type == ScreenType.ResultMultiplayer && server.Data.Tracks.Count == 2 && user.Rating != 0, 10000));
+			Assert.True(ShopAndNetworkTests.Pump(() => GUIManager.ActiveScreen.Type == ScreenType.ResultMultiplayer && server.Data.Tracks.Count == 3 && user.Rating != 0, 10000));
 			Assert.Equal(2, room.GetUserInformation(room.CurrentID).place);
 			Assert.Equal(server.Data.RewardPoints[1], user.Rating);
-			Assert.Equal("multiplayer_1", server.Data.Tracks[1].Level);
-			Assert.Equal(user.Id, server.Data.Tracks[1].Owner);
+			Assert.Equal(LevelManager.Instance.CurrentLevelID, server.Data.Tracks[2].Level);
+			Assert.Equal(user.Id, server.Data.Tracks[2].Owner);
 		}
 		finally
 		{
 			Environment.SetEnvironmentVariable("HAPPYRACING_SERVER", null);
 			server.Stop();
 		}
+	}
+
+	// Issue 20: races in a row alternate between the multiplayer pack's two levels.
+	[Fact]
+	public void SecondQuickRaceInASessionRacesTheOtherLevel()
+	{
+		GameServer.Server server = Boot(",\"Levels_Pass\":\"5\"");
+		try
+		{
+			Run("click buttonBackground", "frames 30", "click buttonOnlineRace");
+			Assert.True(Ready(() => GUIManager.ActivePopup != null && GUIManager.ActivePopup.TypePopup == PopupType.EnterNickname));
+			Run("click buttonOk");
+			Assert.True(Ready(() => GUIManager.ActivePopup == null && NetworkUserManager.Instance.CurrentNetworkUser != null));
+			string first = null;
+			for (int race = 0; race < 2; race++)
+			{
+				Run("click buttonOnlineRace");
+				Assert.True(Ready(() => GUIManager.ActiveScreen.Type == ScreenType.Shop));
+				Run("click buttonChoose");
+				Assert.True(ShopAndNetworkTests.Pump(() => LevelManager.Instance.CurrentLevel is MultiplayerLevel level && level.IsActiveLevel, 20000));
+				Assert.NotEqual(first, first = LevelManager.Instance.CurrentLevelID);
+				Run("touch FinishPlatform Body");
+				Assert.True(Ready(() => GUIManager.ActiveScreen.Type == ScreenType.ResultMultiplayer));
+				Run("click buttonSkip");
+				Assert.True(Ready(() => GUIManager.ActiveScreen.Type == ScreenType.Main));
+				Run("click buttonLater");
+			}
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HAPPYRACING_SERVER", null);
+			server.Stop();
+		}
+	}
+
+	private void Run(params string[] lines)
+	{
+		foreach (string line in lines)
+		{
+			commands.Run(line);
+		}
+	}
+
+	// Frames until the state is reached and the GUI takes input again.
+	private static bool Ready(Func<bool> state)
+	{
+		return ShopAndNetworkTests.Pump(() => state() && GUIManager.IsInputEnabled, 10000);
 	}
 
 	[Fact]

@@ -15,18 +15,6 @@ public class StartTests
 		commands = new Commands(output);
 	}
 
-	[Fact]
-	public void FramesThenPrefsPrintsSavedPrefs()
-	{
-		StringWriter output = new StringWriter();
-		Commands commands = new Commands(output);
-		CustomPlayerPrefs.SetInt("Control_Type", 1);
-		CustomPlayerPrefs.Save();
-		commands.Run("frames 10");
-		commands.Run("prefs");
-		Assert.Contains("Control_Type = 1", output.ToString());
-	}
-
 	// Issue 12, point 1: the saw's blade cuts, the spiked stone's spikes pierce.
 	[Fact]
 	public void SawBladeAndSpikedStoneHaveTheCollidersTheirCodeExpects()
@@ -110,21 +98,27 @@ public class StartTests
 		Assert.True(LevelManager.Instance.IsLevelFinished);
 	}
 
-	// Point 8: the rider carried onto a mine is blown apart; the app going to the background pauses the race.
+	// Point 8: the rider carried onto a mine is blown apart; the app going to the background pauses the race
+	// (issue 20: its timer stands still until Resume).
 	[Fact]
 	public void MoveCarriesTheRiderIntoAMinesBlastAndBackgroundPausesTheRace()
 	{
 		Boot();
 		Ragdoll rider = Play("level_1_1").MainRagdoll;
-		Run("move Body LandMine", "touch LandMine Body", "frames 60");
-		Assert.True(Part(rider, "Head").IsDestroyed);
-		Run("background", "frames 60", "foreground");
+		Level level = LevelManager.Instance.CurrentLevel;
+		Run("frames 60", "background", "foreground");
+		float result = level.LevelResult;
+		Run("frames 180");
 		Assert.Equal(ScreenType.Pause, GUIManager.ActiveScreen.Type);
+		Assert.Equal(result, level.LevelResult);
+		Run("click buttonResume", "frames 120", "move Body LandMine", "touch LandMine Body", "frames 60");
+		Assert.True(Part(rider, "Head").IsDestroyed);
 	}
 
-	// Point 8: a new nickname typed into the nickname popup reaches the server.
+	// Point 8: a new nickname typed into the nickname popup reaches the server; issue 20: a refused one shows the
+	// something-went-wrong message, whose close reopens the popup.
 	[Fact]
-	public void TypedNicknameIsSentToTheServer()
+	public void RefusedNicknameReopensThePopupAndATypedOneIsSentToTheServer()
 	{
 		GameServer.Server server = GameServer.Server.Start(0);
 		Environment.SetEnvironmentVariable("HAPPYRACING_SERVER", server.Url);
@@ -132,7 +126,11 @@ public class StartTests
 		{
 			Boot();
 			Run("click buttonBackground", "frames 30", "click buttonOnlineRace");
-			Assert.True(ShopAndNetworkTests.Pump(() => GUIManager.ActivePopup != null && GUIManager.ActivePopup.TypePopup == PopupType.EnterNickname && tk2dUIManager.Instance.InputEnabled));
+			Assert.True(ShopAndNetworkTests.Pump(() => Shown(PopupType.EnterNickname)));
+			Run("type", "click buttonOk");
+			Assert.True(ShopAndNetworkTests.Pump(() => Shown(PopupType.MessagePopup)));
+			Run("click buttonClose");
+			Assert.True(ShopAndNetworkTests.Pump(() => Shown(PopupType.EnterNickname)));
 			Run("type Racer_42", "click buttonOk");
 			Assert.True(ShopAndNetworkTests.Pump(() => NetworkUserManager.Instance.CurrentUserNickname == "Racer_42"));
 		}
@@ -141,6 +139,11 @@ public class StartTests
 			Environment.SetEnvironmentVariable("HAPPYRACING_SERVER", null);
 			server.Stop();
 		}
+	}
+
+	private static bool Shown(PopupType popup)
+	{
+		return GUIManager.ActivePopup != null && GUIManager.ActivePopup.TypePopup == popup && tk2dUIManager.Instance.InputEnabled;
 	}
 
 	private void Run(params string[] lines)

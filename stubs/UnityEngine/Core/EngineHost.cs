@@ -84,14 +84,14 @@ namespace UnityEngine
 		}
 
 		// for tests: the scene is unloaded as Unity unloads one (OnDisable, OnDestroy), and Time starts again; prefabs made so far
-		// stay usable but are no longer walked by the Find queries
+		// stay usable (their copies join the loop) but are no longer walked by the Find queries or the loop
 		public static void Reset()
 		{
 			foreach (GameObject g in SceneObjects) DestroyNow(g);
 			foreach (GameObject g in objects)
 				if (!g.transform.root.gameObject.asset) { g.dead = true; foreach (Component c in g.components) c.dead = true; }
 			objects.Clear();
-			behaviours.RemoveAll(b => b.dead);
+			behaviours.Clear();
 			running.Clear(); timers.Clear(); doomed.Clear();
 			Time.now = Time.unscaled = Time.fixedNow = fixedLag = 0;
 			fixedSteps = Time.frameCount = 0;
