@@ -128,10 +128,11 @@ public class CharacterObstacle : ObstacleBase
         {
             if(description.sortingOrder != value)
             {
+                int delta = value - description.sortingOrder;
                 description.sortingOrder = value;
                 if(ragdoll != null)
                 {
-                    this.SortRagdoll(ragdoll, description.sortingOrder);
+                    this.SortRagdoll(ragdoll, delta);
                 }
             }
         }
@@ -256,6 +257,8 @@ public class CharacterObstacle : ObstacleBase
                 ragdoll.IsStatic = IsStatic;
 
                 this.ToSetupPose();
+
+                partsDict.Clear();
 
                 CharacterPart[] parts = ragdoll.gameObject.GetComponentsInChildren<CharacterPart>();
                 for (int i = 0; i < parts.Length; i++)
