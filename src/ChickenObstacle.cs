@@ -309,7 +309,7 @@ public class ChickenObstacle : ObstacleBase
 			    {
                     var sign = Mathf.Sign(distance);
 			        chickenRigidBody.AddForce(Vector2.right * (MoveSpeed * Mass)  * (10f * sign));
-			        chickenRigidBody.AddForce(Vector2.up * (MoveSpeed * Mass) * (8 * sign));
+			        chickenRigidBody.AddForce(Vector2.up * (MoveSpeed * Mass) * 8f);
 			    }
 			}
 			else
