@@ -437,11 +437,14 @@ public class CircularSaw : ObstacleBase, ITriggerable
 			}
 			else
 			{
-				if (!(componentInParent2 != null) || !(bloodEffect == null) || !(bloodParticlePrefab != null))
+				if (!(componentInParent2 != null) || (bloodEffect == null && !(bloodParticlePrefab != null)))
 				{
 					return;
 				}
-				bloodEffect = UnityEngine.Object.Instantiate((componentInParent2.CharacterRagdollType == CharacterRagdollType.Terminator) ? sparksParticlePrefab : bloodParticlePrefab);
+				if (bloodEffect == null)
+				{
+					bloodEffect = UnityEngine.Object.Instantiate((componentInParent2.CharacterRagdollType == CharacterRagdollType.Terminator) ? sparksParticlePrefab : bloodParticlePrefab);
+				}
 				if ((bool)bloodEffect)
 				{
 					bloodEffect.transform.parent = CachedTransform;
