@@ -116,7 +116,12 @@ public class Composer : Link
         {
             for (int i = 0; i < SerializedUIDs.Count; i++)
             {
-                LinkedChildObjects.Add(levelObjects.Find((ObstacleBase obj) => { return obj.UID == SerializedUIDs[i]; }));
+                ObstacleBase child = levelObjects.Find((ObstacleBase obj) => { return obj.UID == SerializedUIDs[i]; });
+
+                if (!ObjectExtension.IsNull(child))
+                {
+                    LinkedChildObjects.Add(child);
+                }
             }
           
             Transform cachedTransform = null;
