@@ -1412,7 +1412,7 @@ public class GameScreen: GUIScreen
 		{
 			Character playerCharacter = SingletonMonoBehaviour<LevelManager>.Instance.CurrentLevel.LevelCharacter;
 
-			if(playerCharacter != null && queuedTricks.Count > 0 &&  !playerCharacter.MainRagdoll.IsDead && trick != null)
+			if(playerCharacter != null && !playerCharacter.MainRagdoll.IsDead && trick != null)
 			{
 			
 

@@ -69,6 +69,7 @@ public class ProgressAndLevelTests
 		TrickManager tricks = TrickManager.Instance;
 		tricks.RegisterTrick(TrickIdentifier.Backflip, character);
 		Assert.Equal(50, tricks.CompletedTricksReward);
+		Assert.Equal(TrickIdentifier.Backflip, GUIManager.ActiveScreen.GetComponentInChildren<GUITrick>().CurTrickIdentifier);
 		tricks.RegisterTrick(TrickIdentifier.Wasted, character);
 		commands.Run("frames 200");
 		Assert.Equal(50, tricks.CompletedTricksReward);
