@@ -318,7 +318,8 @@ public class Gates : ObstacleBase, ITriggerable
         GatesDescription tempDescription = JsonUtility.FromJson<GatesDescription>(jsonString);
         description = tempDescription;
         Mass = description.mass;
-        GravityScale = description.gravityScale;
+        leftDoor.SetGravityScale(description.gravityScale);
+        rightDoor.SetGravityScale(description.gravityScale);
         ResizeGates();
     }
 
