@@ -223,7 +223,8 @@ public class GlassPlatform : DestroyableObject, ITriggerable
     protected override void Deserialize(string jsonString)
     {
         GlassBlockDescription tempDescription = JsonUtility.FromJson<GlassBlockDescription>(jsonString);
-        Length = tempDescription.length;
+        description.length = tempDescription.length;
+        ResizeBlock();
 
         Durability = tempDescription.durability;
         description = tempDescription;
