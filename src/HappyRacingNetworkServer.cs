@@ -138,7 +138,7 @@ public class HappyRacingNetworkServer : ServerConnection
         base.OnDisconnect(hostId, connectionId, error);
         MultiplayerRoom room = MultiplayerGameManager.Instance.Room;
 
-        var info = room.PlayersInformations.Find(obj => obj.connectionID == ConnectionID);
+        var info = room.PlayersInformations.Find(obj => obj.connectionID == connectionId);
         if (info != null && !info.isFinished)
         {
             GUIManager.ShowMessagePopup(MessagePopup.MessageType.ConnectionLost);
