@@ -311,8 +311,8 @@ public class Harpoon : ObstacleBase
             {
                 Quaternion firePoint = Quaternion.Lerp(harpoonTransform.rotation, 
                     Quaternion.LookRotation(Vector3.forward, target.CachedTransform.position - harpoonTransform.position), deltaTime * RotateSpeed);
-                bool isRightAngle = UseLimits ? (firePoint.eulerAngles.z < CachedTransform.eulerAngles.z + LimitsAngle * 0.5f &&
-                    firePoint.eulerAngles.z > CachedTransform.eulerAngles.z - LimitsAngle * 0.5f) : true;
+                bool isRightAngle = UseLimits ? (Mathf.Abs(Mathf.DeltaAngle(CachedTransform.eulerAngles.z, firePoint.eulerAngles.z)) <
+                    LimitsAngle * 0.5f) : true;
                 if (isRightAngle)
                 {
                     harpoonTransform.eulerAngles = new Vector3(0, 0, firePoint.eulerAngles.z);
