@@ -221,6 +221,7 @@ public class Jumper : ObstacleBase
         jumperBody.AddForce(CachedTransform.up * ImpactForce, ForceMode2D.Impulse);
 
         state = JumperState.Recharging;
+        currentStateTime = 0;
 
         PlayAudioWithKey("JumperSpring");
 
