@@ -91,6 +91,7 @@ public class LeagueProgressPopup : GUIPopup
 
     private LeagueRewardInfo currentRewardInfo;
     private bool isChestNeedOpen;
+    private SkeletonAnimation activeChestAnimation;
     private List<ParticleSystemHandler> activeSystemsChest = new List<ParticleSystemHandler>();
     private List<ParticleSystemHandler> activeSystems = new List<ParticleSystemHandler>();
 
@@ -153,6 +154,7 @@ public class LeagueProgressPopup : GUIPopup
         base.OnEnable();
         this.buyButton.OnClick += this.BuyButton_OnClick;
         this.leftChestAnimation.State.Event += ChestAnimation_State_Event;
+        this.rightChestAnimation.State.Event += ChestAnimation_State_Event;
     }
 
     protected override void OnDisable()
@@ -160,6 +162,7 @@ public class LeagueProgressPopup : GUIPopup
         base.OnDisable();
         this.buyButton.OnClick -= this.BuyButton_OnClick;
         this.leftChestAnimation.State.Event -= ChestAnimation_State_Event;
+        this.rightChestAnimation.State.Event -= ChestAnimation_State_Event;
     }    
 
     public static void ShowPopup(LeagueRewardInfo info)
@@ -211,8 +214,8 @@ public class LeagueProgressPopup : GUIPopup
             GUIManager.InputEnable(this);
             this.fullScreenBack.SetActive(false);
             GUIManager.InputEnable(this);           
-            leftChestAnimation.MeshRenderer.sortingLayerName = "GUI_Elements";
-            leftChestAnimation.transform.transform.localPosition = Vector3.zero;
+            activeChestAnimation.MeshRenderer.sortingLayerName = "GUI_Elements";
+            activeChestAnimation.transform.transform.localPosition = Vector3.zero;
             SingletonMonoBehaviour<RouletteManager>.Instance.OpenChest(RouletteChestType.Video);
             this.Hide();
         });        
@@ -238,9 +241,9 @@ public class LeagueProgressPopup : GUIPopup
 
     private void SetLeftdleChestAnimation()
     {
-        this.leftChestAnimation.Skeleton.SetToSetupPose();
-        this.leftChestAnimation.State.AddAnimation(0, this.CachedAnimationIdle, true, 0f);        
-        this.leftChestAnimation.Update(0);
+        this.activeChestAnimation.Skeleton.SetToSetupPose();
+        this.activeChestAnimation.State.AddAnimation(0, this.CachedAnimationIdle, true, 0f);        
+        this.activeChestAnimation.Update(0);
     }
 
     private void SetReward(LeagueRewardType type, tk2dSprite rewardIconFlat, tk2dSprite rewardIconLogo, tk2dTextMesh label, SkeletonAnimation chestAnim)
@@ -255,6 +258,7 @@ public class LeagueProgressPopup : GUIPopup
                 break;
             case LeagueRewardType.Chest:
                 chestAnim.gameObject.SetActive(true);
+                activeChestAnimation = chestAnim;
                 SetLeftdleChestAnimation();
                 label.text = LocalisationManager.LocalizedStringOrSource("ui.popup.league.progress.label.chest");
                 isChestNeedOpen = true;
@@ -283,7 +287,7 @@ public class LeagueProgressPopup : GUIPopup
         SingletonMonoBehaviour<AudioManager>.Instance.PlaySingleAudioWithKey("ButtonPress2");
         if (this.isChestNeedOpen)
         {
-            this.leftChestAnimation.State.SetAnimation(0, this.CachedAnimationUnlock, false);
+            this.activeChestAnimation.State.SetAnimation(0, this.CachedAnimationUnlock, false);
 			SingletonMonoBehaviour<AudioManager>.Instance.PlaySingleAudioWithKey("Prize");
         }
         else
@@ -304,17 +308,17 @@ public class LeagueProgressPopup : GUIPopup
         }
         else if (e.Data == this.CachedEventUnlockEnd)
         {
-            this.leftChestAnimation.State.SetAnimation(0, this.CachedAnimationOpen, false);
+            this.activeChestAnimation.State.SetAnimation(0, this.CachedAnimationOpen, false);
         }
         else if (e.Data == this.CachedEventOpenJumpStart)
         {
             SingletonMonoBehaviour<AudioManager>.Instance.PlaySingleAudioWithKey("OpenChest");
-            leftChestAnimation.MeshRenderer.sortingLayerName = "Overlayer";
+            activeChestAnimation.MeshRenderer.sortingLayerName = "Overlayer";
 
-            var position = leftChestAnimation.transform.position;
+            var position = activeChestAnimation.transform.position;
             position.z = SORTING_ORDER;
 
-            leftChestAnimation.transform.position = position;
+            activeChestAnimation.transform.position = position;
 
             GUIManager.CloseAnimation(() =>
             {

@@ -158,4 +158,13 @@ public class OfferAndGiftTests
 		Assert.Equal(CharacterID.Hipster, CharacterManager.Instance.CurrentCharacterID);
 		Assert.False(Shop(CharacterID.Hipster).CanChoose);
 	}
+
+	[Fact]
+	public void LeagueRewardChestOnTheRightOpensTheRoulette()
+	{
+		Boot();
+		LeagueProgressPopup.ShowPopup(new LeagueRewardInfo { rank = 2, firstRewardType = LeagueRewardType.Gold, secondRewardType = LeagueRewardType.Chest, gold = 500 });
+		Run("frames 120", "click buyButton", "frames 240");
+		Assert.Equal(PopupType.Roulette, GUIManager.ActivePopup.TypePopup);
+	}
 }
