@@ -172,7 +172,7 @@ using Newtonsoft.Json;
 				result &= IsRecievedLeaguesValues;
 				result &= networkUserManager.CurrentNetworkUser.Rating >= RatingForSilverLeagueOpen;
 				result &= CachedSilverStoreCharacter != null;
-				result &= !CachedSilverStoreCharacter.Bought;
+				result = result && !CachedSilverStoreCharacter.Bought;
 				return result;
 			}
 		}
@@ -185,7 +185,7 @@ using Newtonsoft.Json;
 				result &= IsRecievedLeaguesValues;
                 result &= networkUserManager.CurrentNetworkUser.Rating >= RatingForGoldLeagueOpen;
 				result &= CachedGoldStoreCharacter != null;
-				result &= !CachedGoldStoreCharacter.Bought;
+				result = result && !CachedGoldStoreCharacter.Bought;
 				return result;
 			}
 		}
@@ -198,7 +198,7 @@ using Newtonsoft.Json;
 				result &= IsRecievedLeaguesValues;
                 result &= networkUserManager.CurrentNetworkUser.Rating >= RatingForPlatinaLeagueOpen;
 				result &= CachedPlatinaStoreCharacter != null;
-				result &= !CachedPlatinaStoreCharacter.Bought;
+				result = result && !CachedPlatinaStoreCharacter.Bought;
 				return result;
 			}
 		}
@@ -215,7 +215,7 @@ using Newtonsoft.Json;
         {
             get
             {
-                return (leaguesInfo.leagues != null) ? leaguesInfo.leagues[INDEX_SILVER_LEAGUE].points : 0;
+                return (leaguesInfo != null && leaguesInfo.leagues != null) ? leaguesInfo.leagues[INDEX_SILVER_LEAGUE].points : 0;
             }
         }
 
@@ -223,7 +223,7 @@ using Newtonsoft.Json;
         {
             get
             {
-                return (leaguesInfo.leagues != null) ? leaguesInfo.leagues[INDEX_GOLD_LEAGUE].points : 0;
+                return (leaguesInfo != null && leaguesInfo.leagues != null) ? leaguesInfo.leagues[INDEX_GOLD_LEAGUE].points : 0;
             }
         }
 
@@ -231,7 +231,7 @@ using Newtonsoft.Json;
         {
             get
             {
-                return (leaguesInfo.leagues != null) ? leaguesInfo.leagues[INDEX_PLATINA_LEAGUE].points : 0;
+                return (leaguesInfo != null && leaguesInfo.leagues != null) ? leaguesInfo.leagues[INDEX_PLATINA_LEAGUE].points : 0;
             }
         }
 
