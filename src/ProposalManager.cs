@@ -951,6 +951,7 @@ public class ProposalManager : SingletonMonoBehaviour<ProposalManager>
         {
             bool result = SingletonMonoBehaviour<AdvertisingManager>.Instance.IsInterstitialAvailable;
             result &= SingletonMonoBehaviour<StatisticsManager>.Instance.SingleLevelsPass >= minLevelsInterstitial;
+            result &= countResultsBetweenInterstitial >= resultsBetweenInterstitial;
             result &= !SingletonMonoBehaviour<GameManager>.Instance.IsPayedVersion;
             result &= !(SingletonMonoBehaviour<StatisticsManager>.Instance.IsSecretCharacterAvailable && !CustomPlayerPrefs.GetBool("Is_Secret_Character_Popup_Shown"));
             return result;
