@@ -452,6 +452,7 @@ public class ResultScreenPayedVersion : GUIScreen
 		else 
 		{
             buttonRateUsLayouter.gameObject.SetActive(false);
+            buttonGetProposal.gameObject.SetActive(true);
         }
 
 		mainTween.SetBeginStateImmediately();
@@ -560,7 +561,7 @@ public class ResultScreenPayedVersion : GUIScreen
 
     IEnumerator CoroutineShowResult()
 	{
-		int coins = LevelManager.Instance.CoinsCurrentLevel + LevelManager.Instance.CoinsTrickCurrentLevel;
+		int coins = LevelManager.Instance.CoinsCurrentLevel;
 		int comboCoins = LevelManager.Instance.CoinsTrickCurrentLevel; // монеты с комбо
 
 		mainTween.SetEndState();
