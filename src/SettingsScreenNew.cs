@@ -831,7 +831,11 @@ public class SettingsScreenNew : GUIScreen
 		{
 			if(isNicknameChangeFailed)
 			{
-				textInput.Text = NetworkUserManager.Instance.CurrentNetworkUser.Nickname;
+				isNicknameChangeFailed = false;
+				if (NetworkUserManager.Instance.CurrentNetworkUser != null)
+				{
+					textInput.Text = NetworkUserManager.Instance.CurrentNetworkUser.Nickname;
+				}
 			}
 		}
 	}
