@@ -95,7 +95,7 @@ public class StoreItemPremiumChest
     {
         get
         {
-            if (this.availableRewards == null)
+            if (this.availableRewards.Count == 0)
             {
                 this.rewardsCount = GetRewardsCount();
             }
