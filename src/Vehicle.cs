@@ -393,7 +393,7 @@ public class Vehicle : CharacterObject
     {
         for (int i = 0; i < groundRotator.Count; i++)
         {
-            Rotator rotator = groundRotator[0];
+            Rotator rotator = groundRotator[i];
 
             if (rotator != null)
             {
