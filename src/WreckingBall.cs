@@ -160,7 +160,14 @@ public class WreckingBall : ObstacleBase, ITriggerable
 
 	public void TriggerExit () 
 	{
-		HandleTrigger();
+		if (TriggerExitAction == TriggerAction.Disable)
+		{
+			Disabled = true;
+		}
+		else if (TriggerExitAction == TriggerAction.Enable) 
+		{
+			Disabled = false;
+		}
 	}
 
 	private void HandleTrigger() 
