@@ -5,7 +5,7 @@ using HappyRacingStart;
 using UnityEngine;
 using Xunit;
 
-// Issue 16: the texts the game composes from ids (characters, abilities, packs, tricks, messages) are English, not keys.
+// The texts the game composes from ids (characters, abilities, packs, tricks, messages) are English, not keys.
 public class LocalisationTests
 {
 	[Fact]

@@ -5,7 +5,7 @@ using HappyRacingStart;
 using UnityEngine;
 using Xunit;
 
-// Issue 15: the offer popups, the daily gift and trying a recommended character, reached as a player would.
+// The offer popups, the daily gift and trying a recommended character, reached as a player would.
 public class OfferAndGiftTests
 {
 	private readonly Commands commands = new Commands(TextWriter.Null);

@@ -5,7 +5,7 @@ using HappyRacingStart;
 using UnityEngine;
 using Xunit;
 
-// Issues 5 and 6: level progress and its saving, and the rules the play rests on (stars, coins, tricks, damage, mines).
+// Level progress and its saving, and the rules the play rests on (stars, coins, tricks, damage, mines).
 public class ProgressAndLevelTests
 {
 	private readonly Commands commands = new Commands(TextWriter.Null);

@@ -5,7 +5,7 @@ using HappyRacingStart;
 using UnityEngine;
 using Xunit;
 
-// Issue 14: the quick race against a recorded ghost from the server, and signing in again from the Login popup.
+// The quick race against a recorded ghost from the server, and signing in again from the Login popup.
 public class QuickRaceAndLoginTests
 {
 	private readonly Commands commands = new Commands(TextWriter.Null);
@@ -69,7 +69,7 @@ public class QuickRaceAndLoginTests
 		}
 	}
 
-	// Issue 20: races in a row alternate between the multiplayer pack's two levels.
+	// Races in a row alternate between the multiplayer pack's two levels.
 	[Fact]
 	public void SecondQuickRaceInASessionRacesTheOtherLevel()
 	{

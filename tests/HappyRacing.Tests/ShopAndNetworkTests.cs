@@ -215,7 +215,7 @@ public class ShopAndNetworkTests
 		}
 	}
 
-	// Issue 13: in a WiFi race the host's level tells the other start its rider's movement and finish, and the room places it.
+	// In a WiFi race the host's level tells the other start its rider's movement and finish, and the room places it.
 	[Fact]
 	public void WifiRaceLevelSendsOwnMovementAndFinishToTheOtherStart()
 	{

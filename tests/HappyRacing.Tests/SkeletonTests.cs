@@ -4,8 +4,8 @@ using HappyRacingStart;
 using UnityEngine;
 using Xunit;
 
-// Issue 12, points 3 and 4: the GUI's skeletons go on while the game is paused, and raise each event in its own animation;
-// issue 19: the roulette's spin raises its events too.
+// The GUI's skeletons go on while the game is paused, and raise each event in its own animation;
+// the roulette's spin raises its events too.
 public class SkeletonTests
 {
 	private readonly Commands commands = new Commands(TextWriter.Null);

@@ -15,7 +15,7 @@ public class StartTests
 		commands = new Commands(output);
 	}
 
-	// Issue 12, point 1: the saw's blade cuts, the spiked stone's spikes pierce.
+	// The saw's blade cuts, the spiked stone's spikes pierce.
 	[Fact]
 	public void SawBladeAndSpikedStoneHaveTheCollidersTheirCodeExpects()
 	{
@@ -26,7 +26,7 @@ public class StartTests
 		Assert.True(Part(rider, "ArmLeft").IsDestroyed);
 	}
 
-	// Point 2: every part, each joined to the part above it; a torn-off arm takes its forearm along.
+	// Every part, each joined to the part above it; a torn-off arm takes its forearm along.
 	[Fact]
 	public void RiderHasEveryPartJoinedToItsParentAndLosesALimbWithWhatHangsOnIt()
 	{
@@ -42,7 +42,7 @@ public class StartTests
 		Assert.Contains(Part(rider, "ArmRight"), rider.CachedPartsList);
 	}
 
-	// Point 5: the Game screen stays loaded while paused, so the race goes on after Resume.
+	// The Game screen stays loaded while paused, so the race goes on after Resume.
 	[Fact]
 	public void ResumeAfterPauseGoesOnWithTheRace()
 	{
@@ -57,7 +57,7 @@ public class StartTests
 		Assert.Equal(result + 1f, level.LevelResult, 1);
 	}
 
-	// Point 6: a locked secret card shows no buttons; a click buys on the card in view (Daddy, left of the tutorial's Mim).
+	// A locked secret card shows no buttons; a click buys on the card in view (Daddy, left of the tutorial's Mim).
 	[Fact]
 	public void ShopCardButtonsSitUnderTheirLayoutersAndAClickReachesTheCardInView()
 	{
@@ -70,7 +70,7 @@ public class StartTests
 		Assert.Equal(4000, StatisticsManager.Instance.Coins);
 	}
 
-	// Point 7: the proposal corner's button is reached; a click refused by the input lock is reported.
+	// The proposal corner's button is reached; a click refused by the input lock is reported.
 	[Fact]
 	public void ClickReachesTheProposalCornerAndSaysWhenInputIsLocked()
 	{
@@ -84,7 +84,7 @@ public class StartTests
 		Assert.Equal(ScreenType.DailyGift, GUIManager.ActiveScreen.Type);
 	}
 
-	// Point 7: NAME#N names the second trigger; the finish takes the player's rider, not the CharacterObstacle's ragdoll.
+	// NAME#N names the second trigger; the finish takes the player's rider, not the CharacterObstacle's ragdoll.
 	[Fact]
 	public void TouchNamesWhichObjectAndPrefersThePlayersRider()
 	{
@@ -98,8 +98,8 @@ public class StartTests
 		Assert.True(LevelManager.Instance.IsLevelFinished);
 	}
 
-	// Point 8: the rider carried onto a mine is blown apart; the app going to the background pauses the race
-	// (issue 20: its timer stands still until Resume).
+	// The rider carried onto a mine is blown apart; the app going to the background pauses the race
+	// (its timer stands still until Resume).
 	[Fact]
 	public void MoveCarriesTheRiderIntoAMinesBlastAndBackgroundPausesTheRace()
 	{
@@ -115,7 +115,7 @@ public class StartTests
 		Assert.True(Part(rider, "Head").IsDestroyed);
 	}
 
-	// Point 8: a new nickname typed into the nickname popup reaches the server; issue 20: a refused one shows the
+	// A new nickname typed into the nickname popup reaches the server; a refused one shows the
 	// something-went-wrong message, whose close reopens the popup.
 	[Fact]
 	public void RefusedNicknameReopensThePopupAndATypedOneIsSentToTheServer()
