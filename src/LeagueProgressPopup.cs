@@ -239,7 +239,7 @@ public class LeagueProgressPopup : GUIPopup
         return null;
     }
 
-    private void SetLeftdleChestAnimation()
+    private void SetIdleChestAnimation()
     {
         this.activeChestAnimation.Skeleton.SetToSetupPose();
         this.activeChestAnimation.State.AddAnimation(0, this.CachedAnimationIdle, true, 0f);        
@@ -259,7 +259,7 @@ public class LeagueProgressPopup : GUIPopup
             case LeagueRewardType.Chest:
                 chestAnim.gameObject.SetActive(true);
                 activeChestAnimation = chestAnim;
-                SetLeftdleChestAnimation();
+                SetIdleChestAnimation();
                 label.text = LocalisationManager.LocalizedStringOrSource("ui.popup.league.progress.label.chest");
                 isChestNeedOpen = true;
                 break;
