@@ -370,13 +370,13 @@ public class CircularSaw : ObstacleBase, ITriggerable
 		{
 			if (isMovingBack)
 			{
-				vector = new Vector3(0f - Mathf.Cos(MovementAngle * ((float)Math.PI / 180f)), Mathf.Sin(MovementAngle * ((float)Math.PI / 180f))) * distancePassed;
-				end = new Vector3(0f - Mathf.Cos((MovementAngle + 180f) * ((float)Math.PI / 180f)), Mathf.Sin((MovementAngle + 180f) * ((float)Math.PI / 180f))) * (Distance - distancePassed);
+				vector = new Vector3(0f - Mathf.Cos(MovementAngle * Mathf.Deg2Rad), Mathf.Sin(MovementAngle * Mathf.Deg2Rad)) * distancePassed;
+				end = new Vector3(0f - Mathf.Cos((MovementAngle + 180f) * Mathf.Deg2Rad), Mathf.Sin((MovementAngle + 180f) * Mathf.Deg2Rad)) * (Distance - distancePassed);
 			}
 			else
 			{
-				vector = new Vector3(Mathf.Cos((MovementAngle + 180f) * ((float)Math.PI / 180f)), Mathf.Sin((MovementAngle + 180f) * ((float)Math.PI / 180f))) * (Distance - distancePassed);
-				end = new Vector3(0f - Mathf.Cos((MovementAngle + 180f) * ((float)Math.PI / 180f)), Mathf.Sin((MovementAngle + 180f) * ((float)Math.PI / 180f))) * distancePassed;
+				vector = new Vector3(Mathf.Cos((MovementAngle + 180f) * Mathf.Deg2Rad), Mathf.Sin((MovementAngle + 180f) * Mathf.Deg2Rad)) * (Distance - distancePassed);
+				end = new Vector3(0f - Mathf.Cos((MovementAngle + 180f) * Mathf.Deg2Rad), Mathf.Sin((MovementAngle + 180f) * Mathf.Deg2Rad)) * distancePassed;
 			}
 			vector += CachedTransform.position;
 			end += CachedTransform.position;
@@ -413,7 +413,7 @@ public class CircularSaw : ObstacleBase, ITriggerable
 	public override void OnCollisionEnter2D(Collision2D collision)
 	{
 		CharacterPart characterPart = collision.gameObject.GetComponent<CharacterPart>();
-		if ((bool)characterPart && !damagedParts.Contains(characterPart))
+		if (characterPart && !damagedParts.Contains(characterPart))
 		{
 			characterPart.ApplyDamage(Damage.Create(DamagePerCollision, Damage.DamageType.Cut, collision.contacts[0].point, collision.relativeVelocity.normalized, float.Epsilon));
 			if (damagedParts.Count == 0 && IsActive)
@@ -421,31 +421,31 @@ public class CircularSaw : ObstacleBase, ITriggerable
 				PlaySingleAudioWithKey("CircularSawCut");
 			}
 			damagedParts.Add(characterPart);
-			Vehicle componentInParent = characterPart.GetComponentInParent<Vehicle>();
-			Ragdoll componentInParent2 = characterPart.GetComponentInParent<Ragdoll>();
-			if (SparksEffect != null && componentInParent != null)
+			Vehicle vehicle = characterPart.GetComponentInParent<Vehicle>();
+			Ragdoll ragdoll = characterPart.GetComponentInParent<Ragdoll>();
+			if (SparksEffect != null && vehicle != null)
 			{
 				if (vehicleCollisionCount == 0 && IsActive)
 				{
 					SparksEffect.Play();
 				}
 				Vector2 averageContactPoint = StuffUtility.GetAverageContactPoint(collision.contacts);
-				float z = Mathf.Atan2(averageContactPoint.y - sawObject.transform.position.y, averageContactPoint.x - sawObject.transform.position.x) * 57.29578f + 90f;
+				float z = Mathf.Atan2(averageContactPoint.y - sawObject.transform.position.y, averageContactPoint.x - sawObject.transform.position.x) * Mathf.Rad2Deg + 90f;
 				SparksEffect.transform.position = averageContactPoint;
 				SparksEffect.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, z));
 				vehicleCollisionCount++;
 			}
 			else
 			{
-				if (!(componentInParent2 != null) || (bloodEffect == null && !(bloodParticlePrefab != null)))
+				if (ragdoll == null || (bloodEffect == null && bloodParticlePrefab == null))
 				{
 					return;
 				}
 				if (bloodEffect == null)
 				{
-					bloodEffect = UnityEngine.Object.Instantiate((componentInParent2.CharacterRagdollType == CharacterRagdollType.Terminator) ? sparksParticlePrefab : bloodParticlePrefab);
+					bloodEffect = UnityEngine.Object.Instantiate((ragdoll.CharacterRagdollType == CharacterRagdollType.Terminator) ? sparksParticlePrefab : bloodParticlePrefab);
 				}
-				if ((bool)bloodEffect)
+				if (bloodEffect)
 				{
 					bloodEffect.transform.parent = CachedTransform;
 					bloodEffect.transform.localPosition = Vector3.zero;
@@ -454,7 +454,7 @@ public class CircularSaw : ObstacleBase, ITriggerable
 						bloodEffect.Play();
 					}
 					Vector2 averageContactPoint2 = StuffUtility.GetAverageContactPoint(collision.contacts);
-					float z2 = Mathf.Atan2(averageContactPoint2.y - sawObject.transform.position.y, averageContactPoint2.x - sawObject.transform.position.x) * 57.29578f + 90f;
+					float z2 = Mathf.Atan2(averageContactPoint2.y - sawObject.transform.position.y, averageContactPoint2.x - sawObject.transform.position.x) * Mathf.Rad2Deg + 90f;
 					bloodEffect.transform.position = averageContactPoint2;
 					bloodEffect.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, z2));
 					ragdollCollisionCount++;
@@ -473,7 +473,7 @@ public class CircularSaw : ObstacleBase, ITriggerable
 			{
 				StopAudioWithKey("CircularSawCut");
 			}
-			if (SparksEffect != null && (bool)part.GetComponentInParent<Vehicle>())
+			if (SparksEffect != null && part.GetComponentInParent<Vehicle>())
 			{
 				vehicleCollisionCount--;
 				if (vehicleCollisionCount == 0)
@@ -481,7 +481,7 @@ public class CircularSaw : ObstacleBase, ITriggerable
 					SparksEffect.Stop();
 				}
 			}
-			else if (bloodEffect != null && (bool)part.GetComponentInParent<Ragdoll>())
+			else if (bloodEffect != null && part.GetComponentInParent<Ragdoll>())
 			{
 				ragdollCollisionCount--;
 				if (ragdollCollisionCount == 0)
@@ -499,7 +499,7 @@ public class CircularSaw : ObstacleBase, ITriggerable
 		delayEnabled = false;
 		distancePassed = 0f;
 		currentDelay = 0f;
-		circleCenter = new Vector3(Mathf.Cos(StartAngle * ((float)Math.PI / 180f)), Mathf.Sin(StartAngle * ((float)Math.PI / 180f))) * Radius + CachedTransform.position;
+		circleCenter = new Vector3(Mathf.Cos(StartAngle * Mathf.Deg2Rad), Mathf.Sin(StartAngle * Mathf.Deg2Rad)) * Radius + CachedTransform.position;
 		IsActive = description.isActive;
 	}
 
@@ -509,8 +509,8 @@ public class CircularSaw : ObstacleBase, ITriggerable
 		{
 			return;
 		}
-		float num = deltaTime * RotationSpeed;
-		sawObject.transform.Rotate(new Vector3(0f, 0f, num));
+		float angle = deltaTime * RotationSpeed;
+		sawObject.transform.Rotate(new Vector3(0f, 0f, angle));
 		if (damagedParts.Count > 0)
 		{
 			collisionTimer += deltaTime;
@@ -526,7 +526,7 @@ public class CircularSaw : ObstacleBase, ITriggerable
 		for (int i = 0; i < damagedParts.Count; i++)
 		{
 			CharacterPart characterPart = damagedParts[i];
-			if ((bool)characterPart)
+			if (characterPart)
 			{
 				characterPart.ApplyDamage(Damage.Create(DamagePerCollision * deltaTime, Damage.DamageType.Cut, characterPart.CachedTransform.position, Vector2.zero, float.Epsilon));
 			}
@@ -545,16 +545,16 @@ public class CircularSaw : ObstacleBase, ITriggerable
 		}
 		if (TrajectoryType == MovementTrajectoryType.BackAndForth)
 		{
-			float num2 = Speed * deltaTime;
+			float step = Speed * deltaTime;
 			if (isMovingBack)
 			{
-				CachedTransform.position += new Vector3(Mathf.Cos(MovementAngle * ((float)Math.PI / 180f)), Mathf.Sin(MovementAngle * ((float)Math.PI / 180f))) * num2;
+				CachedTransform.position += new Vector3(Mathf.Cos(MovementAngle * Mathf.Deg2Rad), Mathf.Sin(MovementAngle * Mathf.Deg2Rad)) * step;
 			}
 			else
 			{
-				CachedTransform.position -= new Vector3(Mathf.Cos(MovementAngle * ((float)Math.PI / 180f)), Mathf.Sin(MovementAngle * ((float)Math.PI / 180f))) * num2;
+				CachedTransform.position -= new Vector3(Mathf.Cos(MovementAngle * Mathf.Deg2Rad), Mathf.Sin(MovementAngle * Mathf.Deg2Rad)) * step;
 			}
-			distancePassed += num2;
+			distancePassed += step;
 			if (distancePassed >= Distance)
 			{
 				distancePassed = 0f;
@@ -579,7 +579,7 @@ public class CircularSaw : ObstacleBase, ITriggerable
 				CachedTransform.RotateAround(circleCenter, new Vector3(0f, 0f, 1f), deltaTime * Speed);
 			}
 			distancePassed += Mathf.Abs(Vector3.Distance(CachedTransform.position, position));
-			if (distancePassed > Radius * CircularArcLength * ((float)Math.PI / 180f))
+			if (distancePassed > Radius * CircularArcLength * Mathf.Deg2Rad)
 			{
 				isMovingBack = !isMovingBack;
 				distancePassed = 0f;
@@ -591,7 +591,7 @@ public class CircularSaw : ObstacleBase, ITriggerable
 
 	private void RecalcualteCircleCenter()
 	{
-		circleCenter = new Vector3(Mathf.Cos(StartAngle * ((float)Math.PI / 180f)), Mathf.Sin(StartAngle * ((float)Math.PI / 180f))) * Radius + CachedTransform.position;
+		circleCenter = new Vector3(Mathf.Cos(StartAngle * Mathf.Deg2Rad), Mathf.Sin(StartAngle * Mathf.Deg2Rad)) * Radius + CachedTransform.position;
 	}
 
 	protected override void Deserialize(string jsonString)
