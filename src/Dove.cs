@@ -121,10 +121,10 @@ public class Dove : MonoBehaviour
 	{
 		this.flyDirection = flyDirection.normalized;
 		this.flySpeed = flySpeed;
-		float num = StuffUtility.Angle(flyDirection.ToVector2(), Vector2.up);
-		CachedTransform.rotation = Quaternion.Euler(new Vector3(0f, 0f, 0f - num));
+		float angle = StuffUtility.Angle(flyDirection.ToVector2(), Vector2.up);
+		CachedTransform.rotation = Quaternion.Euler(new Vector3(0f, 0f, -angle));
 		skeletonAnimation.Update(UnityEngine.Random.Range(0f, 3f));
-		if (num > 0f)
+		if (angle > 0f)
 		{
 			CachedTransform.localScale = new Vector3(0f - size, size, size);
 		}
@@ -132,7 +132,7 @@ public class Dove : MonoBehaviour
 
 	public void UpdateDove(float deltaTime)
 	{
-		if ((bool)skeletonAnimation)
+		if (skeletonAnimation)
 		{
 			skeletonAnimation.Update(deltaTime);
 			CachedTransform.position += flyDirection * flySpeed;

@@ -197,15 +197,15 @@ public class DovesObstacle : ObstacleBase, ITriggerable
 		doves.Clear();
 		if (dovePrefab != null)
 		{
-			float num = 360f / (float)DovesCount;
-			float num2 = 0f;
+			float angleStep = 360f / DovesCount;
+			float angle = 0f;
 			for (int i = 0; i < DovesCount; i++)
 			{
 				Dove dove = UnityEngine.Object.Instantiate(dovePrefab);
-				if ((bool)dove)
+				if (dove)
 				{
 					dove.CachedTransform.SetParent(CachedTransform);
-					dove.CachedTransform.position = PosWithAngle(CachedTransform.position, num2);
+					dove.CachedTransform.position = PosWithAngle(CachedTransform.position, angle);
 					dove.Size = UnityEngine.Random.Range(DoveSizeMinCoeff, DoveSizeMaxCoeff);
 					dove.SortingOrder = i;
 					dove.OnDoveTriggerEnter += Dove_OnDoveTriggerEnter;
@@ -213,7 +213,7 @@ public class DovesObstacle : ObstacleBase, ITriggerable
 					dove.Init(FlyDirection, UnityEngine.Random.Range(DovesSpeedMin, DovesSpeedMax));
 					doves.Add(dove);
 				}
-				num2 += num;
+				angle += angleStep;
 			}
 		}
 	}
@@ -236,7 +236,7 @@ public class DovesObstacle : ObstacleBase, ITriggerable
 
 	private void Dove_OnDoveTriggerEnter(Dove dove)
 	{
-		if ((bool)dove && doves.Contains(dove))
+		if (dove && doves.Contains(dove))
 		{
 			doves.Remove(dove);
 			UnityEngine.Object.Destroy(dove.gameObject);
