@@ -90,114 +90,114 @@ public class GUICharacterAbilities : MonoBehaviour
 				speedDescription.text = LocalisationManager.LocalizedStringOrSource("ui.shop.description.speed");
 			}
 			AbilitiesType[] characterAbilities = character.CharacterAbilities;
-			int num = characterAbilities.Length;
-			bool flag = num > 2;
+			int abilitiesCount = characterAbilities.Length;
+			bool hasThirdAbility = abilitiesCount > 2;
 			if (abilityCell3 != null)
 			{
-				abilityCell3.gameObject.SetActive(flag);
+				abilityCell3.gameObject.SetActive(hasThirdAbility);
 			}
 			if (abilityBackActive3 != null)
 			{
-				abilityBackActive3.gameObject.SetActive(flag);
+				abilityBackActive3.gameObject.SetActive(hasThirdAbility);
 			}
 			if (abilityBackInActive3 != null)
 			{
-				abilityBackInActive3.gameObject.SetActive(!flag);
+				abilityBackInActive3.gameObject.SetActive(!hasThirdAbility);
 			}
 			if (abilityIcon3 != null)
 			{
-				abilityIcon3.gameObject.SetActive(flag);
-				if (flag)
+				abilityIcon3.gameObject.SetActive(hasThirdAbility);
+				if (hasThirdAbility)
 				{
 					abilityIcon3.SetSprite(character.IconAbility(characterAbilities[2]));
 				}
 			}
 			if (abilityName3 != null)
 			{
-				abilityName3.gameObject.SetActive(flag);
-				if (flag)
+				abilityName3.gameObject.SetActive(hasThirdAbility);
+				if (hasThirdAbility)
 				{
 					abilityName3.text = character.NameAbility(characterAbilities[2]);
 				}
 			}
 			if (abilityDescription3 != null)
 			{
-				abilityDescription3.gameObject.SetActive(flag);
-				if (flag)
+				abilityDescription3.gameObject.SetActive(hasThirdAbility);
+				if (hasThirdAbility)
 				{
 					abilityDescription3.text = character.DescriptionAbility(characterAbilities[2]);
 				}
 			}
-			bool flag2 = num > 1;
+			bool hasSecondAbility = abilitiesCount > 1;
 			if (abilityCell2 != null)
 			{
-				abilityCell2.gameObject.SetActive(flag2);
+				abilityCell2.gameObject.SetActive(hasSecondAbility);
 			}
 			if (abilityBackActive2 != null)
 			{
-				abilityBackActive2.gameObject.SetActive(flag2);
+				abilityBackActive2.gameObject.SetActive(hasSecondAbility);
 			}
 			if (abilityBackInActive2 != null)
 			{
-				abilityBackInActive2.gameObject.SetActive(!flag2);
+				abilityBackInActive2.gameObject.SetActive(!hasSecondAbility);
 			}
 			if (abilityIcon2 != null)
 			{
-				abilityIcon2.gameObject.SetActive(flag2);
-				if (flag2)
+				abilityIcon2.gameObject.SetActive(hasSecondAbility);
+				if (hasSecondAbility)
 				{
 					abilityIcon2.SetSprite(character.IconAbility(characterAbilities[1]));
 				}
 			}
 			if (abilityName2 != null)
 			{
-				abilityName2.gameObject.SetActive(flag2);
-				if (flag2)
+				abilityName2.gameObject.SetActive(hasSecondAbility);
+				if (hasSecondAbility)
 				{
 					abilityName2.text = character.NameAbility(characterAbilities[1]);
 				}
 			}
 			if (abilityDescription2 != null)
 			{
-				abilityDescription2.gameObject.SetActive(flag2);
-				if (flag2)
+				abilityDescription2.gameObject.SetActive(hasSecondAbility);
+				if (hasSecondAbility)
 				{
 					abilityDescription2.text = character.DescriptionAbility(characterAbilities[1]);
 				}
 			}
-			bool flag3 = num > 0;
+			bool hasFirstAbility = abilitiesCount > 0;
 			if (abilityCell1 != null)
 			{
-				abilityCell1.gameObject.SetActive(flag3);
+				abilityCell1.gameObject.SetActive(hasFirstAbility);
 			}
 			if (abilityBackActive1 != null)
 			{
-				abilityBackActive1.gameObject.SetActive(flag3);
+				abilityBackActive1.gameObject.SetActive(hasFirstAbility);
 			}
 			if (abilityBackInActive1 != null)
 			{
-				abilityBackInActive1.gameObject.SetActive(!flag3);
+				abilityBackInActive1.gameObject.SetActive(!hasFirstAbility);
 			}
 			if (abilityIcon1 != null)
 			{
-				abilityIcon1.gameObject.SetActive(flag3);
-				if (flag3)
+				abilityIcon1.gameObject.SetActive(hasFirstAbility);
+				if (hasFirstAbility)
 				{
 					abilityIcon1.SetSprite(character.IconAbility(characterAbilities[0]));
 				}
 			}
 			if (abilityName1 != null)
 			{
-				abilityName1.gameObject.SetActive(flag3);
-				if (flag3)
+				abilityName1.gameObject.SetActive(hasFirstAbility);
+				if (hasFirstAbility)
 				{
 					abilityName1.text = character.NameAbility(characterAbilities[0]);
 				}
 			}
 			if (abilityDescription1 != null)
 			{
-				abilityDescription1.gameObject.SetActive(flag3);
-				if (flag3)
+				abilityDescription1.gameObject.SetActive(hasFirstAbility);
+				if (hasFirstAbility)
 				{
 					abilityDescription1.text = character.DescriptionAbility(characterAbilities[0]);
 				}

@@ -96,13 +96,13 @@ public class GUICharacterUpgradeFX : MonoBehaviour
 
 	private void CheckUpgradeLevelParticles(bool isRoulette = false)
 	{
-		GUICharacter componentInParent = GetComponentInParent<GUICharacter>();
-		if (!(componentInParent != null))
+		GUICharacter character = GetComponentInParent<GUICharacter>();
+		if (character == null)
 		{
 			return;
 		}
 		string text = string.Empty;
-		switch (isRoulette ? (SingletonMonoBehaviour<StatisticsManager>.Instance.GetCharacterUpgradeLevel(componentInParent.CharacterID) + 1) : SingletonMonoBehaviour<StatisticsManager>.Instance.GetCharacterUpgradeLevel(componentInParent.CharacterID))
+		switch (isRoulette ? (SingletonMonoBehaviour<StatisticsManager>.Instance.GetCharacterUpgradeLevel(character.CharacterID) + 1) : SingletonMonoBehaviour<StatisticsManager>.Instance.GetCharacterUpgradeLevel(character.CharacterID))
 		{
 		case 0:
 			break;

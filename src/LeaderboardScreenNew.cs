@@ -99,8 +99,8 @@ public class LeaderboardScreenNew : GUIScreen
 	{
 		if (NetworkUserManager.Instance.CurrentNetworkUser != null)
 		{
-			int num = NetworkUserManager.Instance.CurrentNetworkUser.Rating;
-			this.labelScore.text = num.ToString();
+			int rating = NetworkUserManager.Instance.CurrentNetworkUser.Rating;
+			this.labelScore.text = rating.ToString();
 			this.labelNickname.text = NetworkUserManager.Instance.CurrentUserNickname;
 			if (!this.currentPlayerFlag.SetSprite(NetworkUserManager.Instance.CurrentNetworkUser.CountryCode.ToUpper()))
 			{
@@ -120,7 +120,7 @@ public class LeaderboardScreenNew : GUIScreen
 					this.labelPlace.text = position.ToString();
 				});
 			}
-			num = SingletonMonoBehaviour<MultiplayerGameManager>.Instance.RatingForSilverLeagueOpen;
+			rating = SingletonMonoBehaviour<MultiplayerGameManager>.Instance.RatingForSilverLeagueOpen;
 			int ratingForGoldLeagueOpen = SingletonMonoBehaviour<MultiplayerGameManager>.Instance.RatingForGoldLeagueOpen;
 			int ratingForPlatinaLeagueOpen = SingletonMonoBehaviour<MultiplayerGameManager>.Instance.RatingForPlatinaLeagueOpen;
 		}
@@ -186,7 +186,7 @@ public class LeaderboardScreenNew : GUIScreen
 
 	private void InitRatingInfoCells(List<NetworkUser> users)
 	{
-		int num = 0;
+		int lastIndex = 0;
 		if (users != null)
 		{
 			int i = 0;
@@ -199,7 +199,7 @@ public class LeaderboardScreenNew : GUIScreen
 				string countryCode = users[i].CountryCode;
 				this.ratingInfoCells[i].gameObject.SetActive(true);
 				this.ratingInfoCells[i].Init(score, nickname, place, countryCode);
-				num = i;
+				lastIndex = i;
 				i++;
 			}
 			int j = i;
@@ -213,7 +213,7 @@ public class LeaderboardScreenNew : GUIScreen
 		this.scrollView.contentContainer = this.scrollContentTransform;
 		this.scrollView.SnapTransform.localPosition = this.scrollView.contentContainer.localPosition;
 		this.scrollView.ResetContainer();
-		float contentLength = (float)num * this.ratingItemsHandlerCell.RecievedRect.height + 20f;
+		float contentLength = lastIndex * this.ratingItemsHandlerCell.RecievedRect.height + 20f;
 		this.scrollView.contentLength = contentLength;
 		this.waitAnimation.gameObject.SetActive(false);
 		this.contentLayouter.SetActive(true);

@@ -176,20 +176,20 @@ public class ShopScreen : GUIScreen
 					int result = 0;
 					string sellID = string.Empty;
 					ShopCardInfo shopCardInfo = new ShopCardInfo();
-					string text = StringExtension.RemoveCharsControl(array[0, i]);
-					string text2 = StringExtension.RemoveCharsControl(array[1, i]);
-					if (text2 != null && text2.Equals("vippacknew"))
+					string typeText = StringExtension.RemoveCharsControl(array[0, i]);
+					string idText = StringExtension.RemoveCharsControl(array[1, i]);
+					if (idText != null && idText.Equals("vippacknew"))
 					{
-						text2 = "vippack";
+						idText = "vippack";
 					}
-					if (!string.IsNullOrEmpty(text))
+					if (!string.IsNullOrEmpty(typeText))
 					{
-						if (!int.TryParse(text, out result))
+						if (!int.TryParse(typeText, out result))
 						{
 							result = 0;
 						}
 						shopCardInfo.type = (ShopCardType)result;
-						sellID = text2;
+						sellID = idText;
 						shopCardInfo.id = sellID;
 						shopItems.Add(shopCardInfo);
 					}
@@ -280,7 +280,7 @@ public class ShopScreen : GUIScreen
 			}
 		}
 		scrollView.ResetContainer();
-		int num = 0;
+		int selectedIndex = 0;
 		if (selectCharacterID != null)
 		{
 			for (int j = 0; j < scrollItems.Count; j++)
@@ -288,17 +288,17 @@ public class ShopScreen : GUIScreen
 				string characterID = scrollItems[j].CharacterID;
 				if (selectCharacterID == characterID)
 				{
-					num = j;
+					selectedIndex = j;
 					break;
 				}
 			}
 		}
-		SelectItem(num, setScrollView: true);
+		SelectItem(selectedIndex, setScrollView: true);
 	}
 
 	private void GUIShopCard_OnCharacterBuy(GUIShopCard sender)
 	{
-		if ((bool)sender)
+		if (sender)
 		{
 			if (sender.IsPremium)
 			{

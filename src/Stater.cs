@@ -113,7 +113,7 @@ public class Stater : TriggerZone
     /// <param name="collider">Colider of the object that trigger the event</param>
     public override void OnTriggerEnter2D(Collider2D collider)
     {
-        if ((bool)collider.attachedRigidbody)
+        if (collider.attachedRigidbody)
         {
             Character bodyController = collider.gameObject.GetComponentInParent<Character>();
 
