@@ -67,7 +67,7 @@ public class Background : MonoBehaviour
 		for (int i = 0; i < currentLayersList.Count; ++i)
 		{
 			var layer = currentLayersList[i];
-			var newLayer = (LayerBackground)Instantiate(layer);
+			var newLayer = Instantiate(layer);
 			newLayer.CachedTransform.parent = transform;
 			newLayer.CachedTransform.localPosition = layer.CachedTransform.position;
 			var shift = gameCamera.CameraShift - gameCamera.CameraRect.size.ToVector3() * 0.5f;

@@ -243,7 +243,7 @@ public class GUIShopCard : MonoBehaviour, ILayoutCellHandler
 	{
 		get
 		{
-			return (!(currentStoreCharacter != null)) ? false : currentStoreCharacter.IsPremium;
+			return (currentStoreCharacter == null) ? false : currentStoreCharacter.IsPremium;
 		}
 	}
 
@@ -251,7 +251,7 @@ public class GUIShopCard : MonoBehaviour, ILayoutCellHandler
 	{
 		get
 		{
-			return (!(currentStoreCharacter != null)) ? string.Empty : currentStoreCharacter.CharacterID;
+			return (currentStoreCharacter == null) ? string.Empty : currentStoreCharacter.CharacterID;
 		}
 	}
 

@@ -99,10 +99,10 @@ public class ShopScreen : GUIScreen
 		labelCoins.SetValue(SingletonMonoBehaviour<StatisticsManager>.Instance.Coins, true);
 		for (int i = 0; i < allItems.Count; i++)
 		{
-			GUIShopCard gUIShopCard = allItems[i];
-			if (gUIShopCard != null)
+			GUIShopCard card = allItems[i];
+			if (card != null)
 			{
-				ReplaceItem(gUIShopCard, visibleItems);
+				ReplaceItem(card, visibleItems);
 			}
 		}
 		for (int j = 0; j < shopItems.Count; j++)
@@ -152,11 +152,11 @@ public class ShopScreen : GUIScreen
 		GUIManager.ProposalCornerDisable();
 		for (int i = 0; i < allItems.Count; i++)
 		{
-			GUIShopCard gUIShopCard = allItems[i];
-			if (gUIShopCard != null)
+			GUIShopCard card = allItems[i];
+			if (card != null)
 			{
-				gUIShopCard.Deinitialize();
-				ReplaceItem(gUIShopCard, hiddenItems);
+				card.Deinitialize();
+				ReplaceItem(card, hiddenItems);
 			}
 		}
 		scrollItems.Clear();
@@ -197,22 +197,22 @@ public class ShopScreen : GUIScreen
 			}
 			for (int j = 0; j < shopItems.Count; j++)
 			{
-				GUIShopCard gUIShopCard = (GUIShopCard)UnityEngine.Object.Instantiate(templateCard);
-				if (gUIShopCard != null)
+				GUIShopCard card = UnityEngine.Object.Instantiate(templateCard);
+				if (card != null)
 				{
-					allItems.Add(gUIShopCard);
-					scrollCellItems.LayoutHandlerObjects.Add(gUIShopCard.gameObject);
-					ReplaceItem(gUIShopCard, visibleItems);
+					allItems.Add(card);
+					scrollCellItems.LayoutHandlerObjects.Add(card.gameObject);
+					ReplaceItem(card, visibleItems);
 				}
 			}
 			rootLayouter.ResetLayouter();
 			rootLayouter.Initialize();
 			for (int k = 0; k < allItems.Count; k++)
 			{
-				GUIShopCard gUIShopCard2 = allItems[k];
-				if (gUIShopCard2 != null)
+				GUIShopCard card = allItems[k];
+				if (card != null)
 				{
-					ReplaceItem(gUIShopCard2, hiddenItems);
+					ReplaceItem(card, hiddenItems);
 				}
 			}
 			if (CachedTransform != null)
@@ -268,15 +268,15 @@ public class ShopScreen : GUIScreen
 		scrollItems.Clear();
 		for (int i = 0; i < allItems.Count; i++)
 		{
-			GUIShopCard gUIShopCard = allItems[i];
-			if (gUIShopCard.CheckStatus())
+			GUIShopCard card = allItems[i];
+			if (card.CheckStatus())
 			{
-				ReplaceItem(gUIShopCard, scrollView.contentContainer);
-				scrollItems.Add(gUIShopCard);
+				ReplaceItem(card, scrollView.contentContainer);
+				scrollItems.Add(card);
 			}
 			else
 			{
-				ReplaceItem(gUIShopCard, hiddenItems);
+				ReplaceItem(card, hiddenItems);
 			}
 		}
 		scrollView.ResetContainer();
