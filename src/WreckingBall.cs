@@ -155,28 +155,21 @@ public class WreckingBall : ObstacleBase, ITriggerable
 
 	public void TriggerEnter () 
 	{
-		HandleTrigger();
+		HandleTrigger(TriggerEnterAction);
 	}
 
 	public void TriggerExit () 
 	{
-		if (TriggerExitAction == TriggerAction.Disable)
-		{
-			Disabled = true;
-		}
-		else if (TriggerExitAction == TriggerAction.Enable) 
-		{
-			Disabled = false;
-		}
+		HandleTrigger(TriggerExitAction);
 	}
 
-	private void HandleTrigger() 
+	private void HandleTrigger(TriggerAction action) 
 	{
-		if (TriggerEnterAction == TriggerAction.Disable)
+		if (action == TriggerAction.Disable)
 		{
 			Disabled = true;
 		}
-		else if (TriggerEnterAction == TriggerAction.Enable) 
+		else if (action == TriggerAction.Enable) 
 		{
 			Disabled = false;
 		}
