@@ -374,6 +374,10 @@ public class ChickenObstacle : ObstacleBase
 	    {
 	        this.CreateChicken();
 	    }
+	    else
+	    {
+	        gameObject.SetActive(false);
+	    }
 	}
 
 	protected override string Serialize()

@@ -61,6 +61,7 @@ public class GUIPopupManager : MonoBehaviour
 
     public void ShowMessagePopup (MessagePopup.MessageType messageType)
     {
+        ReturnPopupWithId<MessagePopup>(PopupType.MessagePopup).SetMessage(messageType);
         ShowPopup(PopupType.MessagePopup, null, (GUIPopup obj) => {
             MessagePopup poup = obj as MessagePopup;
 
@@ -147,7 +148,7 @@ public class GUIPopupManager : MonoBehaviour
                 MessagePopup popup1 = lastPopup.prefab as MessagePopup;
                 MessagePopup popup2 = popup as MessagePopup;
 
-                if (popup1 !=null && popup2 != null && popup1.Message == popup2.Message)
+                if (popup1 !=null && popup2 != null && lastPopup.message == popup2.Message)
                 {
                     return null;
                 }

@@ -27,6 +27,7 @@ public class JointHandler : MonoBehaviour
     public Joint2D Joint
     {
         get { return joint; }
+        set { joint = value; }
     }
 
     public int HashCode
@@ -44,6 +45,7 @@ public class JointHandler : MonoBehaviour
     public string Identifier
     {
         get { return identifier; }
+        set { identifier = value; }
     }
 
     public RecordObjectBase RecordObject

@@ -100,7 +100,7 @@ public class MultiplayerPlayerBase : MonoBehaviour
 
     public void CheckPointPass(int checkPointNumber)
     {
-        SingletonMonoBehaviour<MultiplayerGameManager>.Instance.Room.AddNewPlayer(0, "");
+        SingletonMonoBehaviour<MultiplayerGameManager>.Instance.Room.SetCheckPointPass(connectionID, checkPointNumber);
     }
 
     // ------------------------------------------------------------------------

@@ -274,10 +274,10 @@ public class ResultScreenMultiplayer : GUIScreen
 	{
 		if (!isClicked)
 		{
-			isClicked = true;
 			AudioManager.Instance.PlaySingleAudioWithKey("ButtonPress2");
 			if (!LevelManager.Instance.IsManagerBusy)
 			{
+				isClicked = true;
 				NetworkUserManager.Instance.GetCurrentUserInfo();
 				GameManager.Instance.StopGame(ScreenType.Multiplayer);
 			}

@@ -141,6 +141,25 @@ public class StartTests
 		}
 	}
 
+	// Message popups asked for while one is shown follow it in turn, each with its own message; a repeat of the
+	// message that waits is dropped.
+	[Fact]
+	public void MessagesAskedForWhileOneIsShownFollowItEachWithItsOwnMessage()
+	{
+		Boot();
+		Run("click buttonBackground", "frames 30");
+		GUIManager.ShowMessagePopup(MessagePopup.MessageType.ConnectionLost);
+		GUIManager.ShowMessagePopup(MessagePopup.MessageType.SomethingWentWrong);
+		GUIManager.ShowMessagePopup(MessagePopup.MessageType.SomethingWentWrong);
+		GUIManager.ShowMessagePopup(MessagePopup.MessageType.ParallelEnter);
+		foreach (MessagePopup.MessageType message in new[] { MessagePopup.MessageType.ConnectionLost, MessagePopup.MessageType.SomethingWentWrong, MessagePopup.MessageType.ParallelEnter })
+		{
+			Assert.True(ShopAndNetworkTests.Pump(() => Shown(PopupType.MessagePopup) && ((MessagePopup)GUIManager.ActivePopup).Message == message), message.ToString());
+			Run("click buttonClose");
+		}
+		Assert.True(ShopAndNetworkTests.Pump(() => GUIManager.ActivePopup == null));
+	}
+
 	private static bool Shown(PopupType popup)
 	{
 		return GUIManager.ActivePopup != null && GUIManager.ActivePopup.TypePopup == popup && tk2dUIManager.Instance.InputEnabled;
